@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Kept as a placeholder type.
+/// </summary>
+public class InputDrag
+{
+    
+}
