@@ -63,6 +63,7 @@ namespace ColonialDefense
 			{
 				// Steps back so the last LastWavesToRepeat waves play in a loop.
 				_currentWaveNumber -= LastWavesToRepeat;
+				_currentWave = Waves[_currentWaveNumber - 1];
 				_currentWave.StartWave(LevelController.CurrentLevel);
 				_timeLeftInWave = _currentWave.Duration;
 				_waveUIController.CurrentWave = _currentWaveNumber;

@@ -1,0 +1,9 @@
+namespace ColonialDefense
+{
+    public enum EGameMode
+    {
+        None,
+        Journey,
+        Survival
+    }
+}

@@ -1,0 +1,8 @@
+namespace ColonialDefense
+{
+    public enum EGameState
+    {
+        Playing,
+        Losing
+    }
+}

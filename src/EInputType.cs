@@ -1,0 +1,8 @@
+namespace ColonialDefense
+{
+    public enum EInputType
+    {
+        Mouse,
+        Touch
+    }
+}

@@ -1,0 +1,8 @@
+namespace ColonialDefense
+{
+    public enum ETurretPlacementState
+    {
+        None,
+        ReadyForPlacement
+    }
+}

@@ -1,0 +1,93 @@
+// Stand-in for Unity 4's UnityEngine (not the real engine): AudioClip and AudioSource; nothing is heard, playing time is tracked.
+namespace UnityEngine
+{
+    public sealed class AudioClip : Object
+    {
+        public float length { get; private set; }
+
+        // Driver helper: a silent clip of that name and length in seconds.
+        public static AudioClip Create(string name, float length)
+        {
+            AudioClip clip = new AudioClip();
+            clip.name = name;
+            clip.length = length;
+            return clip;
+        }
+
+        // Unity 4's form: the length is lengthSamples / frequency.
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
+        {
+            return Create(name, frequency > 0 ? (float)lengthSamples / frequency : 0f);
+        }
+    }
+
+    public sealed class AudioSource : Behaviour
+    {
+        private bool _playing;
+        private float _startedAt;
+
+        public AudioSource()
+        {
+            volume = 1f;
+            pitch = 1f;
+        }
+
+        public AudioClip clip { get; set; }
+
+        public float volume { get; set; }
+
+        public float pitch { get; set; }
+
+        public bool loop { get; set; }
+
+        public bool mute { get; set; }
+
+        public bool playOnAwake { get; set; }
+
+        // True from Play until Stop or until the clip's length has played (unscaled time); a
+        // looping source plays until stopped.
+        public bool isPlaying
+        {
+            get
+            {
+                if (!_playing || clip == null)
+                {
+                    return false;
+                }
+                if (loop)
+                {
+                    return true;
+                }
+                return Time.unscaledTime - _startedAt < clip.length;
+            }
+        }
+
+        public void Play()
+        {
+            if (clip == null)
+            {
+                return;
+            }
+            _playing = true;
+            _startedAt = Time.unscaledTime;
+        }
+
+        public void Stop()
+        {
+            _playing = false;
+        }
+
+        public void Pause()
+        {
+            _playing = false;
+        }
+
+        public void PlayOneShot(AudioClip clip)
+        {
+        }
+
+        public void PlayOneShot(AudioClip clip, float volumeScale)
+        {
+        }
+    }
+}

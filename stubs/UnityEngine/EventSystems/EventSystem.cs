@@ -1,0 +1,124 @@
+// Stand-in for Unity 4's UnityEngine (not the real engine): EventSystem, event data and handler interfaces of the UI.
+using UnityEngine;
+
+namespace UnityEngine.EventSystems
+{
+    public class UIBehaviour : MonoBehaviour
+    {
+        public virtual bool IsActive()
+        {
+            return isActiveAndEnabled;
+        }
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        private static EventSystem _fallback;
+
+        // Driver: whether the pointer is over a UI element (set by the start; false by default).
+        public static bool PointerOverUI;
+
+        // The first live EventSystem of the scene, else a detached one that answers the same.
+        public static EventSystem current
+        {
+            get
+            {
+                EventSystem inScene = FindObjectOfType<EventSystem>();
+                if (inScene != null)
+                {
+                    return inScene;
+                }
+                if ((object)_fallback == null)
+                {
+                    _fallback = new EventSystem();
+                }
+                return _fallback;
+            }
+        }
+
+        public bool IsPointerOverGameObject()
+        {
+            return PointerOverUI;
+        }
+
+        public bool IsPointerOverGameObject(int pointerId)
+        {
+            return PointerOverUI;
+        }
+    }
+
+    public class BaseEventData
+    {
+        private readonly EventSystem _eventSystem;
+
+        public BaseEventData(EventSystem eventSystem)
+        {
+            _eventSystem = eventSystem;
+        }
+
+        public bool used { get; private set; }
+
+        public void Use()
+        {
+            used = true;
+        }
+
+        public GameObject selectedObject { get; set; }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+        {
+        }
+
+        public GameObject pointerDrag { get; set; }
+
+        public GameObject pointerEnter { get; set; }
+
+        public GameObject pointerPress { get; set; }
+
+        public Vector2 position { get; set; }
+
+        public int pointerId { get; set; }
+    }
+
+    public interface IEventSystemHandler
+    {
+    }
+
+    public interface IDropHandler : IEventSystemHandler
+    {
+        void OnDrop(PointerEventData eventData);
+    }
+
+    public interface IPointerEnterHandler : IEventSystemHandler
+    {
+        void OnPointerEnter(PointerEventData eventData);
+    }
+
+    public interface IPointerExitHandler : IEventSystemHandler
+    {
+        void OnPointerExit(PointerEventData eventData);
+    }
+
+    public interface IPointerClickHandler : IEventSystemHandler
+    {
+        void OnPointerClick(PointerEventData eventData);
+    }
+
+    public interface IBeginDragHandler : IEventSystemHandler
+    {
+        void OnBeginDrag(PointerEventData eventData);
+    }
+
+    public interface IDragHandler : IEventSystemHandler
+    {
+        void OnDrag(PointerEventData eventData);
+    }
+
+    public interface IEndDragHandler : IEventSystemHandler
+    {
+        void OnEndDrag(PointerEventData eventData);
+    }
+}
