@@ -25,6 +25,7 @@ namespace Game.Tests
         public WebServerTests()
         {
             Engine.Reset();
+            Directory.CreateDirectory(_dataFolder);
             Application.persistentDataPath = _dataFolder;
             _server = new WebServer(0, SheetFolder);
             _server.Start();
@@ -41,7 +42,7 @@ namespace Game.Tests
 
         private static string SheetFolder
         {
-            get { return Path.Combine(Path.GetDirectoryName(typeof(WebServer).Assembly.Location), "sheets"); }
+            get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sheets"); }
         }
 
         // The fetches run on threads: frames are stepped until done, for at most ten seconds of real time.
@@ -82,7 +83,9 @@ namespace Game.Tests
             // A lower score keeps the best and renames; the top nine is read as the end screen reads it.
             board.UploadNewScore("Ann", 100);
             Assert.Equal(new[] { "Ann", "420" }, new[] { board.GetMyRecord().name, board.GetMyRecord().score });
+#pragma warning disable CS0612 // obsolete, yet it is the call GameController makes
             Leaderboard top = board.FetchCurrentLeaderboard();
+#pragma warning restore CS0612
             Assert.Equal(9, top.top9.Length);
             Assert.Equal(new[] { "Ann", "420", device }, new[] { top.top9[0].name, top.top9[0].score, top.top9[0].device_id });
             Assert.Equal("0", top.top9[8].score);
