@@ -16,25 +16,6 @@ namespace Game.Tests
     /// </summary>
     public class PlayerSurvivalTests
     {
-        /// <summary>
-        /// A fresh start: Engine.Reset(), a new data folder, and the game singletons that outlive a
-        /// reset cleared by reflection: those that read the data folder once (PlayerProgressTracker,
-        /// LiveTracker, AppSettings, IAPManager, LeaderboardManager) and InputController's handle (an
-        /// interface, which Unity-null does not cover). Destroyed MonoBehaviour singletons compare
-        /// equal to null and need nothing.
-        /// </summary>
-        private static GamePlayer.Player Start(string platform = "Android")
-        {
-            Engine.Reset();
-            foreach (var type in new[] { typeof(PlayerProgressTracker), typeof(LiveTracker), typeof(AppSettings), typeof(IAPManager), typeof(LeaderboardManager) })
-            {
-                type.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            }
-            typeof(InputController).GetField("_input", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            string data = Path.Combine(Path.GetTempPath(), "player-test-" + Guid.NewGuid().ToString("N"));
-            return new GamePlayer.Player(PlayerOptions.Parse(new[] { "--platform", platform, "--data", data, "--seed", "3" }));
-        }
-
         /// <summary>Survival from the menu, every tutorial page closed; returns the first show after.</summary>
         private static string StartSurvival(GamePlayer.Player p)
         {
@@ -59,7 +40,7 @@ namespace Game.Tests
         [Fact]
         public void SurvivalFromTheMenuCountsDownThenWavesSpawnMonstersThatWalkToTheVehicle()
         {
-            var p = Start();
+            var p = PlayerHarness.Start();
             Assert.Contains("buttons: Survival Level1 Level2(not interactable)", p.Execute("show"));
             Assert.Contains("CountdownText: \"3\"", StartSurvival(p));
             p.Execute("wait 3");
@@ -76,7 +57,7 @@ namespace Game.Tests
         [Fact]
         public void SurvivalRunEndsWithALifeLostTheNameEntryAndTheScore()
         {
-            var p = Start();
+            var p = PlayerHarness.Start();
             StartSurvival(p);
             p.Execute("wait 8");
             TapFirstMonster(p);
@@ -98,7 +79,7 @@ namespace Game.Tests
         [Fact]
         public void AnInterstitialIsShownAndClosedBeforeEachGameScene()
         {
-            var p = Start();
+            var p = PlayerHarness.Start();
             string first = p.Execute("press Survival");
             Assert.True(first.IndexOf("Interstitial ad on screen") < first.IndexOf("scene: GameScene"));
             Assert.True(AdManager.Instance.IsAdReady);
@@ -115,7 +96,7 @@ namespace Game.Tests
         [InlineData("Android", "TouchInputController")]
         public void TapsAndSwipesComeThroughThePlatformsInput(string platform, string controller)
         {
-            var p = Start(platform);
+            var p = PlayerHarness.Start(platform);
             StartSurvival(p);
             p.Execute("wait 8");
 

@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using System.Reflection;
+using ColonialDefense;
+using GamePlayer;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Starts the player as the program does, for tests that type commands into it.
+    /// </summary>
+    public static class PlayerHarness
+    {
+        /// <summary>
+        /// A fresh start: Engine.Reset(), a data folder (a new one unless given, to relaunch on the
+        /// same save), and the game singletons that outlive a reset cleared by reflection: those that
+        /// read the data folder once (PlayerProgressTracker, LiveTracker, AppSettings, IAPManager,
+        /// LeaderboardManager) and InputController's handle (an interface, which Unity-null does not
+        /// cover). Destroyed MonoBehaviour singletons compare equal to null and need nothing.
+        /// </summary>
+        public static Player Start(string platform = "Android", string data = null)
+        {
+            Engine.Reset();
+            foreach (var type in new[] { typeof(PlayerProgressTracker), typeof(LiveTracker), typeof(AppSettings), typeof(IAPManager), typeof(LeaderboardManager) })
+            {
+                type.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            }
+            typeof(InputController).GetField("_input", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            data = data ?? NewDataFolder();
+            return new Player(PlayerOptions.Parse(new[] { "--platform", platform, "--data", data, "--seed", "3" }));
+        }
+
+        public static string NewDataFolder()
+        {
+            return Path.Combine(Path.GetTempPath(), "player-test-" + Guid.NewGuid().ToString("N"));
+        }
+    }
+}
