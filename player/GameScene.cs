@@ -37,8 +37,8 @@ namespace GamePlayer
 
             var weapons = Ui.Node("WeaponManager", null, typeof(WeaponManager)).GetComponent<WeaponManager>();
             weapons.DefaultWeapon = WeaponPrefabs.CreateTapWeapon(weapons.transform).gameObject;
-            weapons.SpecialWeapons = new List<SpecialWeaponBase>();
-            weapons.ComboWeapons = new List<SpecialWeaponBase>();
+            weapons.SpecialWeapons = WeaponPrefabs.CreateSpecialWeapons(weapons.transform);
+            weapons.ComboWeapons = WeaponPrefabs.CreateComboWeapons(weapons.transform);
             weapons.WeaponPurchaseSound = Ui.Sound("WeaponPurchase");
             weapons.WeaponUI = BuildWeaponBar(hud);
 
@@ -68,6 +68,7 @@ namespace GamePlayer
             BuildWeaponPopup(canvas, "WeaponUnlockedPopup", false);
             weapons.ComboTutorial = BuildWeaponPopup(canvas, "ComboPopup", true);
             BuildTutorialPopup(canvas);
+            BuildGemCard(canvas);
 
             var fade = Ui.Node("FullscreenEffect", canvas, typeof(RectTransform), typeof(FullscreenEffectController));
             fade.GetComponent<FullscreenEffectController>().EffectTarget = Ui.Image("Fade", fade.transform);
@@ -142,6 +143,7 @@ namespace GamePlayer
             Ui.Button("Resume", pause.PauseMenuRoot.transform, () => pause.IsPaused = false);
             Ui.Button("Settings", pause.PauseMenuRoot.transform, pause.OpenSettings);
             Ui.Button("Quit", pause.PauseMenuRoot.transform, pause.QuitToMenu);
+            MenuItems.Settings(pause.SettingsMenuRoot.transform);
             Ui.Button("SettingsBack", pause.SettingsMenuRoot.transform, pause.CloseSettings);
             return pause;
         }
@@ -209,6 +211,28 @@ namespace GamePlayer
             popup.TutorialArt = Ui.Image("TutorialArt", root);
             popup.TutorialArt2 = Ui.Image("TutorialArt2", root);
             Ui.Button("TutorialClose", root, popup.Close);
+        }
+
+        /// <summary>
+        /// The first level's walkthrough card, on an active object (FindObjectOfType); its root, the
+        /// texts and the arrows open as OpenAt picks them.
+        /// </summary>
+        private static void BuildGemCard(Transform canvas)
+        {
+            var card = Ui.Node("WalkthroughGemCard", canvas, typeof(RectTransform), typeof(WalkthroughGemCard)).GetComponent<WalkthroughGemCard>();
+            card.TutorialID = "Gem";
+            card.ScreenSpaceOffset = new Vector3(200f, 150f, 0f);
+            card.RootObject = Ui.Panel("GemCardRoot", card.transform, false).transform;
+            var root = card.RootObject;
+            card.TopText = Ui.Text("GemCardTopText", root, "Gems buy special weapons: tap the gem to collect it.").gameObject;
+            card.BottomText = Ui.Text("GemCardBottomText", root, "Gems buy special weapons: tap the gem to collect it.").gameObject;
+            card.TopText.SetActive(false);
+            card.BottomText.SetActive(false);
+            card.TopLeftArrow = Ui.Panel("TopLeftArrow", root, false);
+            card.TopRightArrow = Ui.Panel("TopRightArrow", root, false);
+            card.BottomLeftArrow = Ui.Panel("BottomLeftArrow", root, false);
+            card.BottomRightArrow = Ui.Panel("BottomRightArrow", root, false);
+            Ui.Button("GemCardClose", root, card.Close);
         }
     }
 }

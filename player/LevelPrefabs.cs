@@ -6,7 +6,7 @@ namespace GamePlayer
 {
     /// <summary>
     /// Level prefabs: the survival level (waves "Wave 1".."Wave 5"), the survival tutorial pages,
-    /// the backgrounds, the vehicle with its health bar, and journey levels Level1..Level3 in their
+    /// the backgrounds, the vehicle with its health bar, and journey levels Level1..Level6 in their
     /// plainest working form.
     /// </summary>
     public static class LevelPrefabs
@@ -42,13 +42,39 @@ namespace GamePlayer
             tut.TutorialArt = Ui.Arts("SurvivalTutorial", 3);
             tut.TutorialArt2 = new Sprite[0];
 
+            // Six short levels: snakes and roaches first (level 1 is won by tapping), the other kinds
+            // later; levels 6 and on get two vehicles. Levels 1, 3 and 5 unlock a weapon.
+            GameObject digger = MonsterPrefabs.Digger, leaper = MonsterPrefabs.Leaper;
+            GameObject wisp = MonsterPrefabs.Wisp, friendly = MonsterPrefabs.Friendly;
             JourneyLevels = new[]
             {
-                Journey(1, Backgrounds[0], Wave(1, 15f, Spawn(roach, 0.4f, "random")), Wave(2, 20f, Spawn(roach, 0.6f, "lr"))),
-                Journey(2, Backgrounds[1], Wave(1, 15f, Spawn(roach, 0.5f, "random")), Wave(2, 20f, Spawn(roach, 0.6f, "lr"), Spawn(snake, 0.2f, "tb"))),
-                Journey(3, Backgrounds[0], Wave(1, 20f, Spawn(roach, 0.6f, "random"), Spawn(snake, 0.3f, "random")),
-                    Wave(2, 20f, Spawn(roach, 0.8f, "lr"), Spawn(snake, 0.4f, "tb"))),
+                Journey(1, Backgrounds[0], WeaponPrefabs.Template(typeof(BombWeapon)), Tutorial("Level1Tutorial",
+                    "Tap the monsters before they reach the vehicle.", "Every fourth tap kill drops a gem: tap it to collect it."),
+                    Wave(1, 8f, Spawn(snake, 0.5f, "random")), Wave(2, 8f, Spawn(snake, 0.6f, "lr"))),
+                Journey(2, Backgrounds[1], null, null,
+                    Wave(1, 8f, Spawn(roach, 0.5f, "random")), Wave(2, 10f, Spawn(roach, 0.6f, "lr"), Spawn(snake, 0.4f, "tb"))),
+                Journey(3, Backgrounds[0], WeaponPrefabs.Template(typeof(SprayWeapon)),
+                    Tutorial("Level3Tutorial", "Diggers burrow: underground they can't be hurt."),
+                    Wave(1, 10f, Spawn(roach, 0.5f, "random")), Wave(2, 10f, Spawn(digger, 0.5f, "random"), Spawn(snake, 0.4f, "tb"))),
+                Journey(4, Backgrounds[1], null, null,
+                    Wave(1, 10f, Spawn(leaper, 0.5f, "lr")), Wave(2, 10f, Spawn(leaper, 0.5f, "random"), Spawn(roach, 0.5f, "tb"))),
+                Journey(5, Backgrounds[0], WeaponPrefabs.Template(typeof(ShieldWeapon)), null,
+                    Wave(1, 10f, Spawn(wisp, 0.4f, "random"), Spawn(friendly, 0.2f, "lr")),
+                    Wave(2, 10f, Spawn(roach, 0.6f, "random"), Spawn(wisp, 0.4f, "tb"))),
+                Journey(6, Backgrounds[1], null, null,
+                    Wave(1, 10f, Spawn(roach, 0.6f, "random"), Spawn(digger, 0.3f, "tb")),
+                    Wave(2, 12f, Spawn(leaper, 0.5f, "lr"), Spawn(wisp, 0.3f, "random"))),
             };
+        }
+
+        /// <summary>A level's tutorial: one page per text, each with its art.</summary>
+        private static LevelTutorial Tutorial(string name, params string[] pages)
+        {
+            var tut = Ui.Prefab(name, 0, typeof(LevelTutorial)).GetComponent<LevelTutorial>();
+            tut.TutorialText = pages;
+            tut.TutorialArt = Ui.Arts(name, pages.Length);
+            tut.TutorialArt2 = new Sprite[0];
+            return tut;
         }
 
         private static Background Background(string name, Color monsterColor)
@@ -112,12 +138,15 @@ namespace GamePlayer
             return Wave(null, number, duration, spawns);
         }
 
-        private static GameObject Journey(int number, Background background, params GameObject[] waves)
+        private static GameObject Journey(int number, Background background, SpecialWeaponBase weaponUnlocked, LevelTutorial tutorial,
+            params GameObject[] waves)
         {
             var go = Ui.Prefab("Level" + number, 0, typeof(Level));
             var level = go.GetComponent<Level>();
             level.LevelMusic = Ui.Sound("LevelMusic" + number, 120f);
             level.LevelBackground = background;
+            level.WeaponUnlocked = weaponUnlocked;
+            level.TutorialPrefab = tutorial;
             level.StarTiers = new[] { 100, 300, 600 };
             level.Waves = new List<Wave>();
             foreach (var w in waves)

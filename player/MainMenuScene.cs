@@ -1,6 +1,7 @@
 using Assets.Code.Utilities;
 using ColonialDefense;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace GamePlayer
 {
@@ -45,6 +46,7 @@ namespace GamePlayer
 
             var canvas = Ui.Node("Canvas", null, typeof(RectTransform)).transform;
             Ui.Text("Title", canvas, "Main Menu");
+            MenuItems.Lives(canvas);
             Ui.Button("Survival", canvas, () =>
             {
                 GameController.Instance.StartSurvival();
@@ -61,6 +63,27 @@ namespace GamePlayer
                 var record = PlayerProgressTracker.Instance.GetLevelRecord(level);
                 button.interactable = record != null && record.IsUnlocked;
             }
+            MenuItems.Store(canvas);
+            MenuItems.Settings(canvas);
+
+            // Leaderboard and my record: the answers (they come a few frames later) fill these texts.
+            var ranks = new Text[9];
+            for (int i = 0; i < ranks.Length; i++)
+            {
+                ranks[i] = Ui.Text("Rank" + (i + 1), canvas);
+            }
+            var myRecord = Ui.Text("MyRecordText", canvas);
+            Ui.Button("Leaderboard", canvas, () => LeaderboardManager.Instance.FetchCurrentLeaderboardNew(board =>
+            {
+                for (int i = 0; i < ranks.Length && i < board.top9.Length; i++)
+                {
+                    ranks[i].text = (i + 1) + ". " + board.top9[i].name + " " + board.top9[i].score;
+                }
+            }));
+            Ui.Button("MyRecord", canvas, () => LeaderboardManager.Instance.GetMyRecordNew(entry =>
+            {
+                myRecord.text = entry == null ? "no record" : "My record: " + entry.name + " " + entry.score;
+            }));
         }
     }
 }

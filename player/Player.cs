@@ -36,8 +36,8 @@ namespace GamePlayer
             Print(string.Format("player: platform {0}, data {1}, seed {2}, screen {3}x{4}",
                 Application.platform, Application.persistentDataPath, Seed, Screen.width, Screen.height));
 
-            MonsterPrefabs.Build();
             WeaponPrefabs.Build();
+            MonsterPrefabs.Build();
             LevelPrefabs.Build();
             Engine.RegisterScene(MainMenuScene.Name, MainMenuScene.Build);
             Engine.RegisterScene(GameScene.Name, GameScene.Build);

@@ -9,8 +9,9 @@ namespace GamePlayer
 {
     /// <summary>
     /// `show`: the screen as text. The scene, the visible texts, buttons and input fields (active in
-    /// the hierarchy; a button that can't be clicked is marked), and the world's objects with their
-    /// positions in world units (health for monsters and vehicles).
+    /// the hierarchy; a button that can't be clicked is marked, a store item's colour shown), the
+    /// sounds playing (clip and object), and the world's objects with their positions in world
+    /// units (health for monsters and vehicles).
     /// </summary>
     public static class ShowCommand
     {
@@ -36,7 +37,8 @@ namespace GamePlayer
             {
                 if (button.isActiveAndEnabled)
                 {
-                    sb.Append(" ").Append(button.name).Append(button.IsInteractable() ? "" : "(not interactable)");
+                    sb.Append(" ").Append(button.name).Append(button.IsInteractable() ? "" : "(not interactable)")
+                        .Append(StoreColour(button));
                 }
             }
             sb.Append("\n");
@@ -44,6 +46,15 @@ namespace GamePlayer
             {
                 sb.AppendFormat("input {0}: \"{1}\"\n", field.name, field.text);
             }
+            sb.Append("sounds:");
+            foreach (var source in Object.FindObjectsOfType<AudioSource>())
+            {
+                if (source.isPlaying)
+                {
+                    sb.Append(" ").Append(source.clip.name).Append("(").Append(source.name).Append(")");
+                }
+            }
+            sb.Append("\n");
 
             sb.Append("world:\n");
             foreach (var t in Object.FindObjectsOfType<Transform>())
@@ -76,6 +87,17 @@ namespace GamePlayer
                 sb.Append("\n");
             }
             return sb.ToString();
+        }
+
+        /// <summary>A store item's state as its image shows it: [green] owned, [grey] not offered, [white].</summary>
+        private static string StoreColour(Button button)
+        {
+            var image = button.GetComponent<InAppPurchase>() == null ? null : button.GetComponent<Image>();
+            if (image == null)
+            {
+                return "";
+            }
+            return image.color == Color.green ? "[green]" : image.color == Color.grey ? "[grey]" : image.color == Color.white ? "[white]" : "";
         }
 
         public static string Path(Transform t)

@@ -571,6 +571,7 @@ namespace ColonialDefense
                 if (ScoreManager.Instance.Score > myBest)
                 {
                     LeaderboardManager.Instance.UploadNewScoreNew(newName, ScoreManager.Instance.Score);
+                    LeaderboardManager.Instance.SetNewHighscoreForPlayer(ScoreManager.Instance.Score);
                 }
                 else
                 {

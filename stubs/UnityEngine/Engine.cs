@@ -189,6 +189,11 @@ namespace UnityEngine
             int frames = (int)Math.Ceiling(seconds / Time.FrameStep - 1e-3);
             for (int i = 0; i < frames; i++)
             {
+                // While a download is in flight, frames take real time, as in Unity.
+                if (_coroutines.Exists(c => !c.done && c.waitingFor is WWW && !((WWW)c.waitingFor).isDone))
+                {
+                    System.Threading.Thread.Sleep(33);
+                }
                 Step();
             }
         }

@@ -1,0 +1,175 @@
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using ColonialDefense;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Jobs 4, 5 and 6 typed into the player: tap weapon, gems and score; special weapons; combos.
+    /// </summary>
+    public class WeaponTests
+    {
+        /// <summary>Survival with its tutorial closed and the countdown over; unlockAll through the save.</summary>
+        private static GamePlayer.Player Survival(bool unlockAll = false)
+        {
+            var p = PlayerHarness.Start();
+            if (unlockAll)
+            {
+                PlayerProgressTracker.Instance.UnlockAllWeapons();
+            }
+            p.Execute("press Survival");
+            for (int i = 0; i < 3; i++)
+            {
+                p.Execute("press TutorialClose");
+            }
+            p.Execute("wait 4");
+            return p;
+        }
+
+        private static string Gems(GamePlayer.Player p)
+        {
+            return Regex.Match(p.Execute("show"), "CrystalsText: \"(\\d+)\"").Groups[1].Value;
+        }
+
+        /// <summary>The living monster nearest the vehicle, on screen above the weapon bar.</summary>
+        private static Monster NearestMonster(GamePlayer.Player p)
+        {
+            Monster[] seen;
+            for (int i = 0; (seen = MonsterManager.Instance.LivingMonsters.Where(m => Mathf.Abs(m.transform.position.x) < 7f
+                && Mathf.Abs(m.transform.position.y) < 3.5f).ToArray()).Length == 0 && i < 100; i++)
+            {
+                p.Execute("wait 0.2");
+            }
+            return seen.OrderBy(m => m.transform.position.magnitude).First();
+        }
+
+        private static string Do(GamePlayer.Player p, string command, params float[] xy)
+        {
+            return p.Execute(command + string.Concat(xy.Select(v => " " + v.ToString(CultureInfo.InvariantCulture))));
+        }
+
+        [Fact]
+        public void TapKillsScoreAndTheFourthDropsAGemThatASwipeCollects()
+        {
+            var p = Survival();
+            for (int i = 0; Object.FindObjectsOfType<Gem>().Length == 0 && i < 40; i++)
+            {
+                Vector3 m = NearestMonster(p).transform.position;
+                Do(p, "tap", m.x, m.y);
+            }
+            Vector3 gem = Object.FindObjectOfType<Gem>().transform.position;
+            Assert.NotEqual("0", Regex.Match(p.Execute("show"), "ScoreText: \"(\\d+)\"").Groups[1].Value);
+            // Started out of a tap's reach: the swipe's line takes the gem, once its pickup delay is over.
+            Do(p, "swipe", gem.x - 1.5f, gem.y, gem.x + 1.5f, gem.y);
+            Assert.Equal("0", Gems(p));
+
+            p.Execute("wait 0.5");
+            Do(p, "swipe", gem.x - 1.5f, gem.y, gem.x + 1.5f, gem.y);
+            string show = p.Execute("show");
+            Assert.Contains("CrystalsText: \"1\"", show);
+            Assert.Contains("CrystalChangeText: \"+1\"", show);
+        }
+
+        [Fact]
+        public void BoughtLaserHurtsWhatItsSwipeCrossesThenRunsOutAndTheTapWeaponReturns()
+        {
+            var p = Survival();
+            ScoreManager.Instance.ModifyGems(3);
+            p.Execute("press Slot1");
+            Assert.Equal("0", Gems(p));
+            var weapons = Object.FindObjectOfType<WeaponManager>();
+            Assert.IsType<LaserWeapon>(weapons.CurrentWeapon);
+
+            // Along its way to the vehicle, from behind it: the finger overtakes it.
+            Monster target = NearestMonster(p);
+            Vector3 m = target.transform.position, d = -m.normalized * 1.5f;
+            Do(p, "swipe", m.x - d.x, m.y - d.y, m.x + d.x, m.y + d.y);
+            Assert.True(target == null || target.Health < target.MaxHealth);
+            Assert.Contains("LaserScorch(Clone)", p.Execute("show"));
+
+            p.Execute("swipe -7 4 7 4");
+            p.Execute("swipe -7 4 7 4");
+            Assert.IsType<TapWeapon>(weapons.CurrentWeapon);
+            Assert.False(weapons.SpecialWeapons[0].IsOffCooldown);
+        }
+
+        [Fact]
+        public void EachOfTheFifteenCombosFormsByDragCostsBothPartsAndShowsItsTutorialOnce()
+        {
+            var p = Survival(unlockAll: true);
+            foreach (var v in Object.FindObjectsOfType<Vehicle>())
+            {
+                v.CanLose = false;
+            }
+            var weapons = Object.FindObjectOfType<WeaponManager>();
+            var seen = PlayerProgressTracker.Instance.PlayerSave.ComboWeaponTutorialsSeen;
+            // Five rounds of three combos that share no part; a round's parts then cool down.
+            string[] rounds = { "1 2,3 4,5 6", "1 3,2 5,4 6", "1 4,2 6,3 5", "1 5,2 4,3 6", "1 6,2 3,4 5" };
+            foreach (string round in rounds)
+            {
+                // A vehicle takes one shield at a time: the last round's goes.
+                foreach (var s in Object.FindObjectsOfType<Shield>())
+                {
+                    Object.Destroy(s.gameObject);
+                }
+                foreach (string pair in round.Split(','))
+                {
+                    int a = pair[0] - '1', b = pair[2] - '1';
+                    int cost = weapons.SpecialWeapons[a].GemCost + weapons.SpecialWeapons[b].GemCost;
+                    ScoreManager.Instance.ModifyGems(cost + 1);
+                    p.Execute("drag " + pair);
+                    Assert.Equal("1", Gems(p));
+                    Assert.Equal(0f, Time.timeScale);
+                    p.Execute("press ComboPopupClose");
+                    // Every combo fires on these (turrets, bombs, walls, clouds, lasers), short of the
+                    // screen's edges, where monsters come in; four of them empty any combo.
+                    for (int i = 0; i < 4; i++)
+                    {
+                        p.Execute("swipe -3.5 1.1 3.5 1.1");
+                    }
+                    Assert.IsType<TapWeapon>(weapons.CurrentWeapon);
+                    Assert.False(weapons.SpecialWeapons[a].IsOffCooldown || weapons.SpecialWeapons[b].IsOffCooldown);
+                    ScoreManager.Instance.ModifyGems(-1);
+                }
+                p.Execute("wait 15.5");
+            }
+            Assert.Equal(15, seen.Distinct().Count());
+
+            ScoreManager.Instance.ModifyGems(7);
+            p.Execute("drag 2 1");
+            Assert.Equal("0", Gems(p));
+            Assert.IsType<LaserBombWeapon>(weapons.CurrentWeapon);
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
+        public void RefusedPurchasesAndCombosCostNothing()
+        {
+            var p = Survival();
+            // A new save: Bomb (slot 2) locked; Laser 3 + Lightning 3 cost more than 5.
+            ScoreManager.Instance.ModifyGems(5);
+            p.Execute("press Slot2");
+            p.Execute("drag 2 1");
+            Assert.Contains("Invalid weapon combo", p.Execute("drag 1 1"));
+            p.Execute("drag 1 6");
+            Assert.Equal("5", Gems(p));
+
+            ScoreManager.Instance.ModifyGems(4);
+            p.Execute("press Slot1");
+            p.Execute("press Slot6"); // while the laser is current
+            Assert.Equal("6", Gems(p));
+
+            p.Execute("swipe -7 4 7 4");
+            p.Execute("swipe -7 4 7 4");
+            p.Execute("press Slot1"); // the laser cools down for 10 s, alone or in a combo
+            p.Execute("drag 6 1");
+            Assert.Equal("6", Gems(p));
+            p.Execute("wait 10.5");
+            p.Execute("press Slot1");
+            Assert.Equal("3", Gems(p));
+        }
+    }
+}
