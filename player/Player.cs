@@ -42,7 +42,8 @@ namespace GamePlayer
             Engine.RegisterScene(MainMenuScene.Name, MainMenuScene.Build);
             Engine.RegisterScene(GameScene.Name, GameScene.Build);
             Engine.LoadLevelNow(MainMenuScene.Name);
-            Engine.Step();
+            // The menu's first frames run before the first command, as on a device.
+            Engine.Run(0.1f);
             PrintScene(null);
             StartOutput = _output.ToString();
         }

@@ -27,6 +27,7 @@ namespace Game.Tests
                 type.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             }
             typeof(InputController).GetField("_input", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            typeof(MonsterManager).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             data = data ?? NewDataFolder();
             return new Player(PlayerOptions.Parse(new[] { "--platform", platform, "--data", data, "--seed", "3" }));
         }

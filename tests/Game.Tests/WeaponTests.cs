@@ -110,11 +110,12 @@ namespace Game.Tests
             string[] rounds = { "1 2,3 4,5 6", "1 3,2 5,4 6", "1 4,2 6,3 5", "1 5,2 4,3 6", "1 6,2 3,4 5" };
             foreach (string round in rounds)
             {
-                // A vehicle takes one shield at a time: the last round's goes.
+                // A vehicle takes one shield at a time: the last round's goes (at the end of a frame).
                 foreach (var s in Object.FindObjectsOfType<Shield>())
                 {
                     Object.Destroy(s.gameObject);
                 }
+                p.Execute("wait 0.1");
                 foreach (string pair in round.Split(','))
                 {
                     int a = pair[0] - '1', b = pair[2] - '1';
