@@ -92,6 +92,38 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SurvivalLoopsBackToTheFirstOfItsLastWaves()
+        {
+            Application.persistentDataPath = PlayerHarness.NewDataFolder();
+            new GameObject("AudioUtilities", typeof(AudioUtilities));
+            var ui = new GameObject("WaveUI", typeof(WaveUIController)).GetComponent<WaveUIController>();
+            ui.WaveText = new GameObject("WaveText", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+            ui.WaveProgressBar = new GameObject("Bar", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>();
+            _level.WaveCurve = AnimationCurve.Linear(0f, 1f, 1f, 1f);
+            _level.WispCurve = _level.WaveCurve;
+
+            var root = new GameObject("Survival");
+            foreach (var monster in new[] { "A", "B", "C" })
+            {
+                var wave = new GameObject("Wave " + (root.transform.childCount + 1)).AddComponent<Wave>();
+                wave.transform.parent = root.transform;
+                wave.Duration = 1f;
+                Spawner(wave.gameObject, monster, 2f).Left = true;
+                wave.PostLoad();
+            }
+            var survival = root.AddComponent<SurvivalLevel>();
+            survival.LastWavesToRepeat = 2;
+            Engine.Step();
+            survival.StartLevel();
+
+            // Waves A, B, C, then B again (twice as fast on its second run), not C.
+            Engine.Run(3.1f);
+            Assert.Equal(new[] { "A(Clone)", "B(Clone)", "C(Clone)" }, MonsterManager.Instance.LivingMonsters.Select(m => m.name));
+            Engine.Run(0.5f);
+            Assert.Equal("B(Clone)", MonsterManager.Instance.LivingMonsters.Last().name);
+        }
+
+        [Fact]
         public void WispSpawnersRunOnTheWispTime()
         {
             var wave = new GameObject("Wave 1").AddComponent<Wave>();
