@@ -38,7 +38,7 @@ namespace GamePlayer
                 if (button.isActiveAndEnabled)
                 {
                     sb.Append(" ").Append(button.name).Append(button.IsInteractable() ? "" : "(not interactable)")
-                        .Append(StoreColour(button));
+                        .Append(StoreColour(button)).Append(SlotState(button));
                 }
             }
             sb.Append("\n");
@@ -98,6 +98,19 @@ namespace GamePlayer
                 return "";
             }
             return image.color == Color.green ? "[green]" : image.color == Color.grey ? "[grey]" : image.color == Color.white ? "[white]" : "";
+        }
+
+        /// <summary>A weapon slot's icon (locked, enabled or cooling down), active mark and cooldown.</summary>
+        private static string SlotState(Button button)
+        {
+            var slot = button.GetComponent<WeaponSlot>();
+            if (slot == null || slot.WeaponIcon.sprite == null)
+            {
+                return "";
+            }
+            float cooldown = slot.CooldownOverlay.transform.localScale.y;
+            return "[" + slot.WeaponIcon.sprite.name + (slot.ActiveIndicator.activeSelf ? ", active" : "")
+                + (cooldown > 0f ? string.Format(CultureInfo.InvariantCulture, ", cooldown {0:0}%", cooldown * 100f) : "") + "]";
         }
 
         public static string Path(Transform t)

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -104,13 +103,6 @@ namespace GamePlayer
         public static AudioClip Sound(string name, float seconds = 0.5f)
         {
             return AudioClip.Create(name, seconds);
-        }
-
-        /// <summary>For the game's internal types (Roach): a public field set by name.</summary>
-        public static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                .SetValue(target, value);
         }
     }
 }
