@@ -55,38 +55,6 @@ namespace UnityEngine
             }
         }
 
-        public int length
-        {
-            get { return m_Keys == null ? 0 : m_Keys.Length; }
-        }
-
-        public Keyframe this[int index]
-        {
-            get { return m_Keys[index]; }
-        }
-
-        public int AddKey(float time, float value)
-        {
-            return AddKey(new Keyframe(time, value));
-        }
-
-        public int AddKey(Keyframe key)
-        {
-            Keyframe[] current = m_Keys ?? new Keyframe[0];
-            foreach (Keyframe k in current)
-            {
-                if (k.time == key.time)
-                {
-                    return -1;
-                }
-            }
-            Keyframe[] next = new Keyframe[current.Length + 1];
-            Array.Copy(current, next, current.Length);
-            next[current.Length] = key;
-            keys = next;
-            return Array.FindIndex(m_Keys, k => k.time == key.time);
-        }
-
         // Straight lines between keys; before the first key and after the last the end value holds.
         // An infinite tangent (Unity's stepped key) holds the left key's value up to the next key.
         public float Evaluate(float time)

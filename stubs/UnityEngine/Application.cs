@@ -46,16 +46,6 @@ namespace UnityEngine
             set { _platform = value; }
         }
 
-        public static bool isMobilePlatform
-        {
-            get { return _platform == RuntimePlatform.Android || _platform == RuntimePlatform.IPhonePlayer; }
-        }
-
-        public static bool isEditor
-        {
-            get { return _platform == RuntimePlatform.WindowsEditor || _platform == RuntimePlatform.OSXEditor; }
-        }
-
         // Settable by the driver; defaults to "unity-standin-data" in the temp folder. The folder
         // is created when read.
         public static string persistentDataPath
@@ -87,25 +77,10 @@ namespace UnityEngine
             get { return _loadedLevelName; }
         }
 
-        public static int loadedLevel
-        {
-            get { return _loadedLevel; }
-        }
-
         // Takes effect at the end of the frame.
         public static void LoadLevel(string name)
         {
             Engine.RequestLoadLevel(name);
-        }
-
-        public static void LoadLevel(int index)
-        {
-            Engine.RequestLoadLevel(Engine.GetSceneName(index));
-        }
-
-        public static void Quit()
-        {
-            Debug.Log("Application.Quit");
         }
 
         internal static void SetLoadedLevel(string name, int index)

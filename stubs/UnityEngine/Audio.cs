@@ -13,12 +13,6 @@ namespace UnityEngine
             clip.length = length;
             return clip;
         }
-
-        // Unity 4's form: the length is lengthSamples / frequency.
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
-        {
-            return Create(name, frequency > 0 ? (float)lengthSamples / frequency : 0f);
-        }
     }
 
     public sealed class AudioSource : Behaviour
@@ -39,10 +33,6 @@ namespace UnityEngine
         public float pitch { get; set; }
 
         public bool loop { get; set; }
-
-        public bool mute { get; set; }
-
-        public bool playOnAwake { get; set; }
 
         // True from Play until Stop or until the clip's length has played (unscaled time); a
         // looping source plays until stopped.
@@ -75,19 +65,6 @@ namespace UnityEngine
         public void Stop()
         {
             _playing = false;
-        }
-
-        public void Pause()
-        {
-            _playing = false;
-        }
-
-        public void PlayOneShot(AudioClip clip)
-        {
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
         }
     }
 }

@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         private bool _orthographic = true;
         private float _orthographicSize = 5f;
-        private Color _backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 
         // The first live, enabled Camera of an object active in the hierarchy.
         public static Camera main
@@ -37,27 +36,6 @@ namespace UnityEngine
             set { _orthographicSize = value; }
         }
 
-        public Color backgroundColor
-        {
-            get { return _backgroundColor; }
-            set { _backgroundColor = value; }
-        }
-
-        public float aspect
-        {
-            get { return Screen.height == 0 ? 1f : (float)Screen.width / Screen.height; }
-        }
-
-        public int pixelWidth
-        {
-            get { return Screen.width; }
-        }
-
-        public int pixelHeight
-        {
-            get { return Screen.height; }
-        }
-
         // world = camera position + ((screen - half screen) / (Screen.height / 2)) * orthographicSize;
         // z = camera z + screen z (the distance in front of the camera).
         public Vector3 ScreenToWorldPoint(Vector3 position)
@@ -76,17 +54,6 @@ namespace UnityEngine
             float x = Screen.width / 2f + (position.x - cam.x) * pixelsPerUnit;
             float y = Screen.height / 2f + (position.y - cam.y) * pixelsPerUnit;
             return new Vector3(x, y, position.z - cam.z);
-        }
-
-        public Vector3 ViewportToWorldPoint(Vector3 position)
-        {
-            return ScreenToWorldPoint(new Vector3(position.x * Screen.width, position.y * Screen.height, position.z));
-        }
-
-        public Vector3 WorldToViewportPoint(Vector3 position)
-        {
-            Vector3 s = WorldToScreenPoint(position);
-            return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
         }
     }
 }

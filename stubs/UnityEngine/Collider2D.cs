@@ -29,11 +29,6 @@ namespace UnityEngine
             }
         }
 
-        public bool OverlapPoint(Vector2 point)
-        {
-            return GetWorldShape().ContainsPoint(point);
-        }
-
         internal virtual Shape2D GetWorldShape()
         {
             return Shape2D.Circle(WorldCenter(), 0f);
@@ -73,13 +68,6 @@ namespace UnityEngine
     {
         public float radius = 0.5f;
 
-        // Unity 4 name of the offset.
-        public Vector2 center
-        {
-            get { return offset; }
-            set { offset = value; }
-        }
-
         internal override Shape2D GetWorldShape()
         {
             Vector3 s = transform.lossyScale;
@@ -91,13 +79,6 @@ namespace UnityEngine
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size = new Vector2(1f, 1f);
-
-        // Unity 4 name of the offset.
-        public Vector2 center
-        {
-            get { return offset; }
-            set { offset = value; }
-        }
 
         internal override Shape2D GetWorldShape()
         {

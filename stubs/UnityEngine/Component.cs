@@ -46,12 +46,6 @@ namespace UnityEngine
             }
         }
 
-        public string tag
-        {
-            get { return _gameObject == null ? "Untagged" : _gameObject.tag; }
-            set { if (_gameObject != null) { _gameObject.tag = value; } }
-        }
-
         // Unity 4 shortcut properties.
         public AudioSource audio
         {
@@ -63,29 +57,9 @@ namespace UnityEngine
             get { return GetComponent<Renderer>(); }
         }
 
-        public Camera camera
-        {
-            get { return GetComponent<Camera>(); }
-        }
-
-        public Rigidbody2D rigidbody2D
-        {
-            get { return GetComponent<Rigidbody2D>(); }
-        }
-
-        public Collider2D collider2D
-        {
-            get { return GetComponent<Collider2D>(); }
-        }
-
         public T GetComponent<T>()
         {
             return _gameObject == null ? default(T) : _gameObject.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return _gameObject == null ? null : _gameObject.GetComponent(type);
         }
 
         public T[] GetComponents<T>()
@@ -98,45 +72,9 @@ namespace UnityEngine
             return _gameObject == null ? default(T) : _gameObject.GetComponentInChildren<T>();
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            return _gameObject == null ? default(T) : _gameObject.GetComponentInChildren<T>(includeInactive);
-        }
-
         public T[] GetComponentsInChildren<T>()
         {
             return _gameObject == null ? new T[0] : _gameObject.GetComponentsInChildren<T>();
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            return _gameObject == null ? new T[0] : _gameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return _gameObject == null ? default(T) : _gameObject.GetComponentInParent<T>();
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return _gameObject != null && _gameObject.CompareTag(tag);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            if (_gameObject != null)
-            {
-                _gameObject.SendMessage(methodName, value);
-            }
-        }
-
-        public void SendMessage(string methodName)
-        {
-            if (_gameObject != null)
-            {
-                _gameObject.SendMessage(methodName);
-            }
         }
 
         internal virtual void CopyFrom(Component source, Func<Object, Object> remap)

@@ -15,27 +15,7 @@ namespace UnityEngine
             Write("LOG", message);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Write("LOG", message);
-        }
-
-        public static void LogWarning(object message)
-        {
-            Write("WARN", message);
-        }
-
-        public static void LogWarning(object message, Object context)
-        {
-            Write("WARN", message);
-        }
-
         public static void LogError(object message)
-        {
-            Write("ERROR", message);
-        }
-
-        public static void LogError(object message, Object context)
         {
             Write("ERROR", message);
         }
@@ -44,14 +24,6 @@ namespace UnityEngine
         public static void LogException(Exception exception)
         {
             Write("ERROR", exception == null ? "null exception" : exception.ToString());
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end)
-        {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color)
-        {
         }
 
         private static void Write(string kind, object message)

@@ -53,24 +53,6 @@ namespace UnityEngine
             return go;
         }
 
-        // A new prefab template under PrefabRoot with those components (none of them runs).
-        public static GameObject CreatePrefab(string name, params Type[] components)
-        {
-            GameObject go;
-            _suspend++;
-            try
-            {
-                go = new GameObject(name, components);
-                go.transform.SetParent(PrefabRoot.transform, false);
-            }
-            finally
-            {
-                _suspend--;
-            }
-            RefreshActivation(go);
-            return go;
-        }
-
         public static void RegisterScene(string name, Action build)
         {
             if (!_scenes.ContainsKey(name))
@@ -78,16 +60,6 @@ namespace UnityEngine
                 _sceneOrder.Add(name);
             }
             _scenes[name] = build;
-        }
-
-        public static int GetSceneIndex(string name)
-        {
-            return _sceneOrder.IndexOf(name);
-        }
-
-        public static string GetSceneName(int index)
-        {
-            return index >= 0 && index < _sceneOrder.Count ? _sceneOrder[index] : null;
         }
 
         // Loads a scene at once: every root object not kept by DontDestroyOnLoad is destroyed, the
@@ -869,25 +841,6 @@ namespace UnityEngine
             foreach (Coroutine co in _coroutines)
             {
                 if (ReferenceEquals(co.owner, owner))
-                {
-                    co.done = true;
-                }
-            }
-        }
-
-        internal static void StopCoroutine(MonoBehaviour owner, Coroutine routine)
-        {
-            if (routine != null && ReferenceEquals(routine.owner, owner))
-            {
-                routine.done = true;
-            }
-        }
-
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine co in _coroutines)
-            {
-                if (ReferenceEquals(co.owner, owner) && ReferenceEquals(co.routine, routine))
                 {
                     co.done = true;
                 }

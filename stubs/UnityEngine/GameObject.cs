@@ -17,10 +17,6 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             Init(name, typeof(Transform));
@@ -103,11 +99,6 @@ namespace UnityEngine
             Engine.RefreshActivation(this);
         }
 
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
-        }
-
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));
@@ -181,25 +172,6 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public T GetComponentInParent<T>()
-        {
-            Transform t = _transform;
-            while (t != null)
-            {
-                GameObject go = t.gameObject;
-                if (go.activeInHierarchy)
-                {
-                    T c = go.GetComponent<T>();
-                    if (c != null)
-                    {
-                        return c;
-                    }
-                }
-                t = t._parent;
-            }
-            return default(T);
-        }
-
         private static bool Collect<T>(GameObject go, bool includeInactive, List<T> found, bool firstOnly)
         {
             if (go.destroyed || (!includeInactive && !go.activeInHierarchy))
@@ -231,11 +203,6 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value)
         {
             Engine.SendMessage(this, methodName, value, true);
-        }
-
-        public void SendMessage(string methodName)
-        {
-            Engine.SendMessage(this, methodName, null, false);
         }
     }
 }

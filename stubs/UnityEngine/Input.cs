@@ -40,11 +40,6 @@ namespace UnityEngine
         {
             get { return _phase; }
         }
-
-        public int tapCount
-        {
-            get { return 1; }
-        }
     }
 
     public sealed class Input
@@ -79,11 +74,6 @@ namespace UnityEngine
             get { return _mousePosition; }
         }
 
-        public static bool GetMouseButton(int button)
-        {
-            return button == 0 && _mouseHeld;
-        }
-
         public static bool GetMouseButtonDown(int button)
         {
             return button == 0 && _mouseDown;
@@ -102,16 +92,6 @@ namespace UnityEngine
         public static Touch GetTouch(int index)
         {
             return _touches[index];
-        }
-
-        public static Touch[] touches
-        {
-            get { return (Touch[])_touches.Clone(); }
-        }
-
-        public static bool touchSupported
-        {
-            get { return true; }
         }
 
         internal static void BeginFrame()

@@ -7,26 +7,6 @@ namespace UnityEngine
     {
         private static readonly string[] s_Names = DefaultNames();
 
-        private int m_Mask;
-
-        public int value
-        {
-            get { return m_Mask; }
-            set { m_Mask = value; }
-        }
-
-        public static implicit operator int(LayerMask mask)
-        {
-            return mask.m_Mask;
-        }
-
-        public static implicit operator LayerMask(int intVal)
-        {
-            LayerMask mask;
-            mask.m_Mask = intVal;
-            return mask;
-        }
-
         // Driver: names a layer (0..31) in the project's layer table, as the project settings do.
         public static void SetLayerName(int layer, string name)
         {
@@ -51,15 +31,6 @@ namespace UnityEngine
                 }
             }
             return -1;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer > 31)
-            {
-                return string.Empty;
-            }
-            return s_Names[layer];
         }
 
         // Unknown names are skipped, as Unity does.

@@ -1,5 +1,4 @@
 // Stand-in for Unity 4's UnityEngine (not the real engine): Object, the base of everything the engine owns, with Unity's null.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -28,11 +27,6 @@ namespace UnityEngine
         internal void AssignNewInstanceId()
         {
             _instanceId = _nextInstanceId++;
-        }
-
-        public int GetInstanceID()
-        {
-            return _instanceId;
         }
 
         public override string ToString()
@@ -116,16 +110,6 @@ namespace UnityEngine
             Engine.ScheduleDestroy(obj, 0f);
         }
 
-        public static void DestroyObject(Object obj, float t)
-        {
-            Engine.ScheduleDestroy(obj, t);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            Engine.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             if (IsNullOrDestroyed(target))
@@ -155,15 +139,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static Object FindObjectOfType(Type type)
-        {
-            foreach (Object o in Engine.FindLiveObjects(type))
-            {
-                return o;
-            }
-            return null;
-        }
-
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             List<T> result = new List<T>();
@@ -172,11 +147,6 @@ namespace UnityEngine
                 result.Add((T)o);
             }
             return result.ToArray();
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return new List<Object>(Engine.FindLiveObjects(type)).ToArray();
         }
     }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         // s_Ignore[a, b]: layers a and b do not collide (the project's collision matrix).
         private static readonly bool[,] s_Ignore = new bool[32, 32];
@@ -18,29 +17,12 @@ namespace UnityEngine
         // Trigger pairs that overlapped in the last step, in the order they began.
         private static List<Pair> s_Touching = new List<Pair>();
 
-        public static void IgnoreLayerCollision(int layer1, int layer2)
-        {
-            IgnoreLayerCollision(layer1, layer2, true);
-        }
-
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
         {
             CheckLayer(layer1);
             CheckLayer(layer2);
             s_Ignore[layer1, layer2] = ignore;
             s_Ignore[layer2, layer1] = ignore;
-        }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-        {
-            CheckLayer(layer1);
-            CheckLayer(layer2);
-            return s_Ignore[layer1, layer2];
-        }
-
-        public static Collider2D OverlapPoint(Vector2 point)
-        {
-            return OverlapPoint(point, DefaultRaycastLayers);
         }
 
         public static Collider2D OverlapPoint(Vector2 point, int layerMask)
@@ -55,19 +37,9 @@ namespace UnityEngine
             return null;
         }
 
-        public static Collider2D[] OverlapPointAll(Vector2 point)
-        {
-            return OverlapPointAll(point, DefaultRaycastLayers);
-        }
-
         public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask)
         {
             return Live(layerMask).Where(c => c.GetWorldShape().ContainsPoint(point)).ToArray();
-        }
-
-        public static Collider2D OverlapCircle(Vector2 point, float radius)
-        {
-            return OverlapCircle(point, radius, DefaultRaycastLayers);
         }
 
         // The first collider found that touches the circle, or null.
@@ -93,11 +65,6 @@ namespace UnityEngine
             return Live(layerMask).Where(c => c.GetWorldShape().OverlapsCircle(point, radius)).ToArray();
         }
 
-        public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end)
-        {
-            return LinecastAll(start, end, DefaultRaycastLayers);
-        }
-
         // Every collider the segment touches, nearest to start first.
         public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end, int layerMask)
         {
@@ -114,17 +81,6 @@ namespace UnityEngine
                 }
             }
             return hits.OrderBy(h => h.fraction).ToArray();
-        }
-
-        public static RaycastHit2D Linecast(Vector2 start, Vector2 end)
-        {
-            return Linecast(start, end, DefaultRaycastLayers);
-        }
-
-        public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask)
-        {
-            RaycastHit2D[] hits = LinecastAll(start, end, layerMask);
-            return hits.Length > 0 ? hits[0] : new RaycastHit2D();
         }
 
         // Driver (engine frame loop, once per frame before Update): finds the trigger pairs that began

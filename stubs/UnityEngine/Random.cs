@@ -55,34 +55,5 @@ namespace UnityEngine
                 return new Vector2((float)(r * Math.Cos(angle)), (float)(r * Math.Sin(angle)));
             }
         }
-
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                Vector3 d = onUnitSphere;
-                float r = (float)Math.Pow(s_Generator.NextDouble(), 1.0 / 3.0);
-                return d * r;
-            }
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                double z = s_Generator.NextDouble() * 2.0 - 1.0;
-                double angle = s_Generator.NextDouble() * 2.0 * Math.PI;
-                double r = Math.Sqrt(1.0 - z * z);
-                return new Vector3((float)(r * Math.Cos(angle)), (float)(r * Math.Sin(angle)), (float)z);
-            }
-        }
-
-        public static Quaternion rotation
-        {
-            get
-            {
-                return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
-            }
-        }
     }
 }

@@ -17,28 +17,11 @@ namespace UnityEngine
             m_Distance = distance;
             m_Fraction = fraction;
         }
-
-        public Collider2D collider { get { return m_Collider; } }
-        public Vector2 point { get { return m_Point; } }
-        public Vector2 normal { get { return m_Normal; } }
-        public float distance { get { return m_Distance; } }
         public float fraction { get { return m_Fraction; } }
-
-        public Vector2 centroid { get { return m_Point; } }
 
         public Transform transform
         {
             get { return m_Collider != null ? m_Collider.transform : null; }
-        }
-
-        public Rigidbody2D rigidbody
-        {
-            get { return m_Collider != null ? m_Collider.attachedRigidbody : null; }
-        }
-
-        public static implicit operator bool(RaycastHit2D hit)
-        {
-            return hit.m_Collider != null;
         }
     }
 }

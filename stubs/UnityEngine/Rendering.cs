@@ -30,20 +30,7 @@ namespace UnityEngine
             set { _material = value; }
         }
 
-        public Material sharedMaterial
-        {
-            get { return material; }
-            set { _material = value; }
-        }
-
         public string sortingLayerName { get; set; }
-
-        public int sortingOrder { get; set; }
-
-        public bool isVisible
-        {
-            get { return _enabled && gameObject != null && gameObject.activeInHierarchy; }
-        }
 
         internal override void CopyFrom(Component source, Func<Object, Object> remap)
         {
@@ -68,11 +55,6 @@ namespace UnityEngine
 
     public sealed class TrailRenderer : Renderer
     {
-        public float time { get; set; }
-
-        public float startWidth { get; set; }
-
-        public float endWidth { get; set; }
     }
 
     public class Texture : Object
@@ -124,13 +106,6 @@ namespace UnityEngine
                 return id;
             }
         }
-
-        public static Shader Find(string name)
-        {
-            Shader s = new Shader();
-            s.name = name;
-            return s;
-        }
     }
 
     public class Material : Object
@@ -158,42 +133,18 @@ namespace UnityEngine
 
         public Color color { get; set; }
 
-        public Texture mainTexture
-        {
-            get { return GetTexture("_MainTex"); }
-            set { SetTexture("_MainTex", value); }
-        }
-
         public void SetTexture(int nameID, Texture value)
         {
             _textures[nameID] = value;
-        }
-
-        public void SetTexture(string propertyName, Texture value)
-        {
-            SetTexture(Shader.PropertyToID(propertyName), value);
-        }
-
-        public Texture GetTexture(int nameID)
-        {
-            Texture t;
-            return _textures.TryGetValue(nameID, out t) ? t : null;
-        }
-
-        public Texture GetTexture(string propertyName)
-        {
-            return GetTexture(Shader.PropertyToID(propertyName));
         }
     }
 
     public sealed class Animator : Behaviour
     {
-        public float speed { get; set; }
     }
 
     public sealed class AnimationClip : Object
     {
-        public float length { get; set; }
     }
 
     public sealed class Gizmos

@@ -17,12 +17,6 @@ namespace UnityEngine
             get { return _height; }
         }
 
-        public static bool fullScreen
-        {
-            get { return _fullScreen; }
-            set { _fullScreen = value; }
-        }
-
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             _width = width;

@@ -30,10 +30,5 @@ namespace UnityEngine
                 return _deviceId;
             }
         }
-
-        public static string deviceModel
-        {
-            get { return "Stand-in"; }
-        }
     }
 }

@@ -28,19 +28,9 @@ namespace UnityEngine
             get { return _unscaledTime; }
         }
 
-        public static float unscaledDeltaTime
-        {
-            get { return _frameCount == 0 ? 0f : FrameStep; }
-        }
-
         public static float realtimeSinceStartup
         {
             get { return _unscaledTime; }
-        }
-
-        public static float timeSinceLevelLoad
-        {
-            get { return _time; }
         }
 
         // Unity's project default (0.02 s); there is no separate physics step here.

@@ -71,16 +71,6 @@ namespace UnityEngine
             get { return rotation * new Vector3(1f, 0f, 0f); }
         }
 
-        public Vector3 up
-        {
-            get { return rotation * new Vector3(0f, 1f, 0f); }
-        }
-
-        public Vector3 forward
-        {
-            get { return rotation * new Vector3(0f, 0f, 1f); }
-        }
-
         public Transform parent
         {
             get { return _parent; }
@@ -110,30 +100,6 @@ namespace UnityEngine
             return children[index];
         }
 
-        // A direct child by name, or a path of names separated by '/'.
-        public Transform Find(string name)
-        {
-            Transform current = this;
-            foreach (string part in name.Split('/'))
-            {
-                Transform next = null;
-                foreach (Transform child in current.children)
-                {
-                    if (!child.destroyed && child.gameObject.name == part)
-                    {
-                        next = child;
-                        break;
-                    }
-                }
-                if (next == null)
-                {
-                    return null;
-                }
-                current = next;
-            }
-            return current;
-        }
-
         public bool IsChildOf(Transform parent)
         {
             Transform t = this;
@@ -146,11 +112,6 @@ namespace UnityEngine
                 t = t._parent;
             }
             return false;
-        }
-
-        public void SetParent(Transform parent)
-        {
-            SetParent(parent, true);
         }
 
         public void SetParent(Transform parent, bool worldPositionStays)
@@ -193,14 +154,6 @@ namespace UnityEngine
             Engine.RefreshActivation(gameObject);
         }
 
-        public void DetachChildren()
-        {
-            foreach (Transform child in children.ToArray())
-            {
-                child.SetParent(null, true);
-            }
-        }
-
         public Vector3 TransformPoint(Vector3 point)
         {
             Vector3 scaled = new Vector3(point.x * _localScale.x, point.y * _localScale.y, point.z * _localScale.z);
@@ -213,21 +166,6 @@ namespace UnityEngine
             Vector3 inParent = _parent == null ? point : _parent.InverseTransformPoint(point);
             Vector3 v = Quaternion.Inverse(_localRotation) * (inParent - _localPosition);
             return new Vector3(SafeDivide(v.x, _localScale.x), SafeDivide(v.y, _localScale.y), SafeDivide(v.z, _localScale.z));
-        }
-
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
-        }
-
-        public void Translate(Vector3 translation)
-        {
-            position = position + rotation * translation;
         }
 
         public IEnumerator GetEnumerator()

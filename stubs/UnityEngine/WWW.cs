@@ -26,11 +26,6 @@ namespace UnityEngine
             worker.Start();
         }
 
-        public string url
-        {
-            get { return m_Url; }
-        }
-
         public bool isDone
         {
             get { return m_IsDone; }

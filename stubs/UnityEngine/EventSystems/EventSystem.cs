@@ -40,11 +40,6 @@ namespace UnityEngine.EventSystems
         {
             return PointerOverUI;
         }
-
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            return PointerOverUI;
-        }
     }
 
     public class BaseEventData
@@ -55,15 +50,6 @@ namespace UnityEngine.EventSystems
         {
             _eventSystem = eventSystem;
         }
-
-        public bool used { get; private set; }
-
-        public void Use()
-        {
-            used = true;
-        }
-
-        public GameObject selectedObject { get; set; }
     }
 
     public class PointerEventData : BaseEventData
@@ -73,14 +59,6 @@ namespace UnityEngine.EventSystems
         }
 
         public GameObject pointerDrag { get; set; }
-
-        public GameObject pointerEnter { get; set; }
-
-        public GameObject pointerPress { get; set; }
-
-        public Vector2 position { get; set; }
-
-        public int pointerId { get; set; }
     }
 
     public interface IEventSystemHandler
@@ -104,21 +82,5 @@ namespace UnityEngine.EventSystems
 
     public interface IPointerClickHandler : IEventSystemHandler
     {
-        void OnPointerClick(PointerEventData eventData);
-    }
-
-    public interface IBeginDragHandler : IEventSystemHandler
-    {
-        void OnBeginDrag(PointerEventData eventData);
-    }
-
-    public interface IDragHandler : IEventSystemHandler
-    {
-        void OnDrag(PointerEventData eventData);
-    }
-
-    public interface IEndDragHandler : IEventSystemHandler
-    {
-        void OnEndDrag(PointerEventData eventData);
     }
 }

@@ -12,8 +12,6 @@ namespace UnityEngine.Events
     {
         // Instantiate gives the clone its own event with the same listeners.
         internal abstract UnityEventBase CloneForInstantiate();
-
-        public abstract int GetListenerCount();
     }
 
     [Serializable]
@@ -24,21 +22,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call)
         {
             _listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            _listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            _listeners.Clear();
-        }
-
-        public override int GetListenerCount()
-        {
-            return _listeners.Count;
         }
 
         // Calls every listener; one that throws is logged and the others still run.
@@ -73,21 +56,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             _listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            _listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            _listeners.Clear();
-        }
-
-        public override int GetListenerCount()
-        {
-            return _listeners.Count;
         }
 
         public void Invoke(T0 arg0)

@@ -20,11 +20,6 @@ namespace UnityEngine.UI
         }
 
         public bool raycastTarget { get; set; }
-
-        public RectTransform rectTransform
-        {
-            get { return transform as RectTransform; }
-        }
     }
 
     public class Image : Graphic
@@ -36,11 +31,7 @@ namespace UnityEngine.UI
 
         public Sprite sprite { get; set; }
 
-        public Sprite overrideSprite { get; set; }
-
         public float fillAmount { get; set; }
-
-        public bool preserveAspect { get; set; }
     }
 
     public class Text : Graphic
@@ -52,7 +43,5 @@ namespace UnityEngine.UI
             get { return _text; }
             set { _text = value ?? string.Empty; }
         }
-
-        public int fontSize { get; set; }
     }
 }

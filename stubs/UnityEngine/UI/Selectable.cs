@@ -17,11 +17,6 @@ namespace UnityEngine.UI
 
         public Graphic targetGraphic { get; set; }
 
-        public Image image
-        {
-            get { return targetGraphic as Image; }
-        }
-
         public virtual bool IsInteractable()
         {
             return interactable;
@@ -95,18 +90,6 @@ namespace UnityEngine.UI
         {
             get { return _onEndEdit; }
             set { _onEndEdit = value; }
-        }
-
-        public OnChangeEvent onValueChange
-        {
-            get { return _onValueChange; }
-            set { _onValueChange = value; }
-        }
-
-        public OnChangeEvent onValueChanged
-        {
-            get { return _onValueChange; }
-            set { _onValueChange = value; }
         }
 
         // Driver helper: the user types text and submits it (onEndEdit with the text).
