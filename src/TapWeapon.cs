@@ -54,8 +54,10 @@ namespace ColonialDefense
 					continue;
 				}
 
-				// TakeDamage returning true is treated as a pickup for tap-kill scoring.
-				bool isPickup = monster.TakeDamage(1f);
+				// A tap hurts through OnTap, which a wisp ignores; a tap that kills counts for tap-kill
+				// scoring.
+				monster.OnTap();
+				bool isPickup = monster.Health <= 0;
 
 				if (isPickup)
 				{

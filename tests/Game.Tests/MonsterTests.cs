@@ -69,8 +69,11 @@ namespace Game.Tests
             show = Tap(p, snake);
             Assert.Contains("SnakeBody(Clone)", show);
             Assert.Contains("BloodSplat", show);
-            // The wisp's explosion finishes the hurt roach beside it.
-            show = Tap(p, wisp);
+            // Taps pass a wisp by; a weapon's hit makes it explode and finish the hurt roach beside it.
+            Assert.DoesNotContain("WispExplosion(Clone)", Tap(p, wisp));
+            wisp.TakeDamage(wisp.Health);
+            p.Execute("wait 0.1");
+            show = p.Execute("show");
             Assert.Contains("WispExplosion(Clone)", show);
             Assert.Contains("RoachBody(Clone)", show);
 
