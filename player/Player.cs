@@ -299,8 +299,11 @@ namespace GamePlayer
         private void Frames()
         {
             string scene = Application.loadedLevelName;
+            Camera camera = Camera.main;
             Engine.Step();
-            if (Application.loadedLevelName != scene)
+            // A scene loaded at the end of that frame (a reload too: its camera is new) gets the frame
+            // that starts it.
+            if (Application.loadedLevelName != scene || camera == null)
             {
                 Engine.Step();
             }
