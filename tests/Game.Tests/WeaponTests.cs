@@ -74,6 +74,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATapSparesAFriendlyBesideAnEnemyButHurtsOneAlone()
+        {
+            var p = Survival();
+            MonsterManager.Instance.SpawnMonster(GamePlayer.MonsterPrefabs.Snake, new Vector3(3f, 3f, 0f));
+            MonsterManager.Instance.SpawnMonster(GamePlayer.MonsterPrefabs.Friendly, new Vector3(3.2f, 3f, 0f));
+            MonsterManager.Instance.SpawnMonster(GamePlayer.MonsterPrefabs.Friendly, new Vector3(-3f, 3f, 0f));
+            Monster[] spawned = MonsterManager.Instance.LivingMonsters.Skip(MonsterManager.Instance.LivingMonsterCount - 3).ToArray();
+            p.Execute("wait 0.1");
+            Vector3 snake = spawned[0].transform.position, lone = spawned[2].transform.position;
+            float friendlyHealth = spawned[1].Health, loneHealth = spawned[2].Health;
+
+            Do(p, "tap", snake.x, snake.y);
+            Do(p, "tap", lone.x, lone.y);
+
+            Assert.True(spawned[0] == null);
+            Assert.Equal(friendlyHealth, spawned[1].Health);
+            Assert.Equal(loneHealth - 1f, spawned[2].Health);
+        }
+
+        [Fact]
         public void BoughtLaserHurtsWhatItsSwipeCrossesThenRunsOutAndTheTapWeaponReturns()
         {
             var p = Survival();
