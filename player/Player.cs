@@ -194,7 +194,8 @@ namespace GamePlayer
             }
 
             var events = new InputEvents(this);
-            bool mouse = Settings.UsesMouse(Application.platform);
+            // Mouse or touches, as the game's InputController chose for this platform.
+            bool mouse = InputController.Input is MouseInputController;
             // The event system would see the pointer over the weapon bar.
             EventSystem.PointerOverUI = Physics2D.OverlapPoint(from, LayerMasks.UI) != null;
             for (int i = 0; i < path.Count; i++)

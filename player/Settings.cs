@@ -83,21 +83,6 @@ namespace GamePlayer
             return seed;
         }
 
-        public static bool UsesMouse(RuntimePlatform p)
-        {
-            switch (p)
-            {
-                case RuntimePlatform.Android:
-                case RuntimePlatform.IPhonePlayer:
-                case RuntimePlatform.WP8Player:
-                case RuntimePlatform.BB10Player:
-                case RuntimePlatform.TizenPlayer:
-                    return false;
-                default:
-                    return true;
-            }
-        }
-
         public static Camera CreateCamera()
         {
             var go = Ui.Node("Main Camera", null, typeof(Camera));
