@@ -45,11 +45,7 @@ namespace Game.Tests
         /// <summary>A survival run from the menu: taps kills up to the score, then the vehicle falls and the name is typed.</summary>
         private static string Survive(GamePlayer.Player p, int score)
         {
-            p.Execute("press Survival");
-            while (p.Execute("show").Contains("TutorialClose"))
-            {
-                p.Execute("press TutorialClose");
-            }
+            PlayerHarness.StartSurvival(p);
             p.Execute("wait 5");
             while (ScoreManager.Instance.Score < score)
             {

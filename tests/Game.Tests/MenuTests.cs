@@ -15,21 +15,12 @@ namespace Game.Tests
     /// </summary>
     public class MenuTests
     {
-        private static void StartSurvival(GamePlayer.Player p)
-        {
-            p.Execute("press Survival");
-            while (p.Execute("show").Contains("TutorialClose"))
-            {
-                p.Execute("press TutorialClose");
-            }
-        }
-
         [Fact]
         public void ALostSurvivalRunCostsALifeShownInTheMenuThatComesBackAfterThirtyMinutes()
         {
             string data = PlayerHarness.NewDataFolder();
             var p = PlayerHarness.Start("Android", data);
-            StartSurvival(p);
+            PlayerHarness.StartSurvival(p);
             p.Execute("wait 50");
             p.Execute("type NameInput Alice");
             p.Execute("press Menu");
@@ -82,7 +73,7 @@ namespace Game.Tests
             var p = PlayerHarness.Start("Android", data);
             Assert.Contains("SoundFx/Label: \"Sound effects: off\"", p.Execute("show"));
 
-            StartSurvival(p);
+            PlayerHarness.StartSurvival(p);
             p.Execute("wait 8");
             Vector3 m = MonsterManager.Instance.LivingMonsters.First().transform.position;
             p.Execute(FormattableString.Invariant($"tap {m.x} {m.y}"));
@@ -100,7 +91,7 @@ namespace Game.Tests
         {
             string data = PlayerHarness.NewDataFolder();
             var p = PlayerHarness.Start("Android", data);
-            StartSurvival(p);
+            PlayerHarness.StartSurvival(p);
             p.Execute("press Pause");
             p.Execute("press Quit");
             Assert.True(File.Exists(Path.Combine(data, "PlayerSave.bin")));
@@ -114,7 +105,7 @@ namespace Game.Tests
         public void PauseStopsTimeAndWeaponsAndSettingsResumeAndQuitWork()
         {
             var p = PlayerHarness.Start();
-            StartSurvival(p);
+            PlayerHarness.StartSurvival(p);
             p.Execute("press Pause");
             var weapons = UnityEngine.Object.FindObjectOfType<WeaponManager>();
             float time = Time.time;

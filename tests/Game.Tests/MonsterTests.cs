@@ -17,11 +17,7 @@ namespace Game.Tests
         private static GamePlayer.Player StartGame()
         {
             var p = PlayerHarness.Start();
-            p.Execute("press Survival");
-            while (p.Execute("show").Contains("TutorialClose"))
-            {
-                p.Execute("press TutorialClose");
-            }
+            PlayerHarness.StartSurvival(p);
             return p;
         }
 

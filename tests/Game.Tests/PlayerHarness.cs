@@ -32,6 +32,16 @@ namespace Game.Tests
             return new Player(PlayerOptions.Parse(new[] { "--platform", platform, "--data", data, "--seed", "3" }));
         }
 
+        /// <summary>Survival from the menu with every tutorial page closed.</summary>
+        public static void StartSurvival(Player p)
+        {
+            p.Execute("press Survival");
+            while (p.Execute("show").Contains("TutorialClose"))
+            {
+                p.Execute("press TutorialClose");
+            }
+        }
+
         public static string NewDataFolder()
         {
             return Path.Combine(Path.GetTempPath(), "player-test-" + Guid.NewGuid().ToString("N"));
