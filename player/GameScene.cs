@@ -175,7 +175,7 @@ namespace GamePlayer
             Ui.Text("SurvivalOverText", end.SurvivalPanel.transform, "Survival over");
             end.SurvivalScoreText = Ui.Text("SurvivalScoreText", end.SurvivalPanel.transform);
             end.NewBestObject = Ui.Text("NewBestText", end.SurvivalPanel.transform, "New best!").gameObject;
-            Ui.Button("Restart", end.SurvivalPanel.transform, end.Restart);
+            Ui.Button("Restart", end.SurvivalPanel.transform, end.Restart).gameObject.AddComponent<NeedsLife>();
             Ui.Button("Menu", end.SurvivalPanel.transform, end.Menu);
 
             end.EnterNamePanel = Ui.Panel("EnterNamePanel", t, false);

@@ -51,7 +51,7 @@ namespace GamePlayer
             {
                 GameController.Instance.StartSurvival();
                 Application.LoadLevel(GameScene.Name);
-            });
+            }).gameObject.AddComponent<NeedsLife>();
             for (int i = 1; i <= LevelPrefabs.JourneyLevels.Length; i++)
             {
                 int level = i;

@@ -7,7 +7,8 @@ namespace GamePlayer
 {
     /// <summary>
     /// Menu parts the code has no menu script for: the settings buttons (MainMenu and the pause
-    /// menu's settings panel), the store with the five InAppPurchase items, and the lives text.
+    /// menu's settings panel), the store with the five InAppPurchase items, the lives text, and
+    /// the survival buttons' life check.
     /// </summary>
     public static class MenuItems
     {
@@ -86,6 +87,25 @@ namespace GamePlayer
             GetComponent<Text>().text = lives.Lives == lives.MaxLives
                 ? string.Format("Lives {0}/{1}", lives.Lives, lives.MaxLives)
                 : string.Format("Lives {0}/{1}, next life in {2}:{3:00}", lives.Lives, lives.MaxLives, (int)next.TotalMinutes, next.Seconds);
+        }
+    }
+
+    /// <summary>
+    /// On a button that starts a survival run, which costs a life: interactable only while
+    /// LiveTracker.HasLives. Reading TimeUntillNextLife first brings in the lives regained since.
+    /// </summary>
+    public class NeedsLife : MonoBehaviour
+    {
+        private void OnEnable()
+        {
+            Update();
+        }
+
+        private void Update()
+        {
+            var lives = LiveTracker.Instance;
+            TimeSpan untilNext = lives.TimeUntillNextLife;
+            GetComponent<Button>().interactable = lives.HasLives;
         }
     }
 }

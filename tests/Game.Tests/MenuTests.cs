@@ -10,7 +10,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Jobs 9, 10, 12, 13 and 16 typed into the player: lives, store, settings, saved progress and
+    /// Jobs 9, 10, 12, 13 and 16 typed into the player: lives (and survival only with one), store, settings, saved progress and
     /// the pause menu.
     /// </summary>
     public class MenuTests
@@ -30,6 +30,26 @@ namespace Game.Tests
             PlayerProgressTracker.Instance.PlayerSave.TimeOfNextLife -= TimeSpan.FromMinutes(30);
             PlayerProgressTracker.Instance.SaveAllData();
             Assert.Contains("LivesText: \"Lives 5/5\"", PlayerHarness.Start("Android", data).Execute("show"));
+        }
+
+        [Fact]
+        public void WithNoLivesLeftNeitherSurvivalNorItsRestartCanBePressedUntilALifeComesBack()
+        {
+            var p = PlayerHarness.Start();
+            for (int i = 0; i < 4; i++)
+            {
+                LiveTracker.Instance.LoseLife();
+            }
+            PlayerHarness.StartSurvival(p);
+            p.Execute("wait 50");
+            p.Execute("press DeclineName");
+            Assert.Contains("error: button Restart is not interactable", p.Execute("press Restart"));
+            p.Execute("press Menu");
+            Assert.Contains("error: button Survival is not interactable", p.Execute("press Survival"));
+
+            LiveTracker.Instance.RefillLives();
+            p.Execute("wait 0.1");
+            Assert.Contains("scene: GameScene", p.Execute("press Survival"));
         }
 
         [Fact]
