@@ -8,8 +8,8 @@ namespace GamePlayer
 {
     /// <summary>
     /// Scene "GameScene": camera, level controller with spawn regions and vehicles, the managers,
-    /// the weapon bar, and the HUD, end screen, popups, pause menu and fade. The world is 16 x 10
-    /// units around the origin; monsters enter just outside its edges.
+    /// the nanobot swarm, the weapon bar, and the HUD, end screen, popups, pause menu and fade. The
+    /// world is 16 x 10 units around the origin; monsters enter just outside its edges.
     /// </summary>
     public static class GameScene
     {
@@ -22,6 +22,8 @@ namespace GamePlayer
             BuildLevelController();
 
             Ui.Node("MonsterManager", null, typeof(MonsterManager));
+            // The nanobot swarm waits at the top until the first enemy comes.
+            ((GameObject)Object.Instantiate(MonsterPrefabs.NanobotSwarm, new Vector3(0f, 4f, 0f), Quaternion.identity)).name = "NanobotSwarm";
             var blood = Ui.Node("BloodManager", null, typeof(BloodManager)).GetComponent<BloodManager>();
             blood.BloodPrefabs = MonsterPrefabs.BloodSplats;
             blood.SplatSounds = new[] { Ui.Sound("Splat") };

@@ -43,7 +43,7 @@ namespace GamePlayer
             tut.TutorialArt2 = new Sprite[0];
 
             // Six short levels: snakes and roaches first (level 1 is won by tapping), the other kinds
-            // later; levels 6 and on get two vehicles. Levels 1, 3 and 5 unlock a weapon; a nanobot swarm waits in level 4.
+            // later; levels 6 and on get two vehicles. Levels 1, 3 and 5 unlock a weapon.
             GameObject digger = MonsterPrefabs.Digger, leaper = MonsterPrefabs.Leaper;
             GameObject wisp = MonsterPrefabs.Wisp, friendly = MonsterPrefabs.Friendly;
             JourneyLevels = new[]
@@ -57,8 +57,7 @@ namespace GamePlayer
                     Tutorial("Level3Tutorial", "Diggers burrow: underground they can't be hurt."),
                     Wave(1, 10f, Spawn(roach, 0.5f, "random")), Wave(2, 10f, Spawn(digger, 0.5f, "random"), Spawn(snake, 0.4f, "tb"))),
                 Journey(4, Backgrounds[1], null, null,
-                    Wave(1, 10f, Spawn(leaper, 0.5f, "lr")), Wave(2, 10f, Spawn(leaper, 0.5f, "random"), Spawn(roach, 0.5f, "tb")),
-                    Placed(MonsterPrefabs.NanobotSwarm, 0f, 4f)),
+                    Wave(1, 10f, Spawn(leaper, 0.5f, "lr")), Wave(2, 10f, Spawn(leaper, 0.5f, "random"), Spawn(roach, 0.5f, "tb"))),
                 Journey(5, Backgrounds[0], WeaponPrefabs.Template(typeof(ShieldWeapon)), null,
                     Wave(1, 10f, Spawn(wisp, 0.2f, "random"), Spawn(friendly, 0.2f, "lr")),
                     Wave(2, 10f, Spawn(roach, 0.6f, "random"), Spawn(wisp, 0.2f, "tb"))),
@@ -137,12 +136,6 @@ namespace GamePlayer
         private static GameObject Wave(int number, float duration, params SpawnSpec[] spawns)
         {
             return Wave(null, number, duration, spawns);
-        }
-
-        /// <summary>A copy of a prefab placed in a level; Journey parents it with the waves.</summary>
-        private static GameObject Placed(GameObject prefab, float x, float y)
-        {
-            return (GameObject)Object.Instantiate(prefab, new Vector3(x, y, 0f), Quaternion.identity);
         }
 
         private static GameObject Journey(int number, Background background, SpecialWeaponBase weaponUnlocked, LevelTutorial tutorial,

@@ -6,7 +6,7 @@ namespace GamePlayer
 {
     /// <summary>
     /// Monster prefabs with blank art: the six kinds the waves and sheets name, their bodies, the
-    /// digger's hole, the blood splats, and the nanobot swarm a journey level carries. Built after
+    /// digger's hole, the blood splats, and the nanobot swarm GameScene holds. Built after
     /// WeaponPrefabs (the friendly drops its gem).
     /// </summary>
     public static class MonsterPrefabs

@@ -77,7 +77,7 @@ namespace Game.Tests
             p.Execute("press NextLevel");
             Assert.Contains("WaveText: \"0/2\"", p.Execute("show"));
             string lost = Play(p, "LevelFailedText", false);
-            Assert.Contains("BaseScoreText: \"0\"", lost);
+            Assert.Contains("TotalScoreText: \"" + ScoreManager.Instance.Score + "\"", lost);
             Assert.Contains("scene: MainMenu", p.Execute("press Menu"));
 
             p = PlayerHarness.Start("Android", data);

@@ -9,8 +9,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 7: the six monster kinds and the nanobot swarm, spawned by hand into a running survival
-    /// GameScene during its countdown (no level has every kind), then typed commands.
+    /// Job 7: the six monster kinds, spawned by hand into a running survival GameScene during its
+    /// countdown (no level has every kind), with GameScene's nanobot swarm, then typed commands.
     /// </summary>
     public class MonsterTests
     {
@@ -83,6 +83,8 @@ namespace Game.Tests
         public void DiggersUnderGroundAndLeapersInTheAirTakeNoDamage()
         {
             var p = StartGame();
+            // GameScene's swarm would infect one of them.
+            UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<NanobotSwarm>().gameObject);
             var digger = Spawn(MonsterPrefabs.Digger, -7.5f, 0f);
             var leaper = Spawn(MonsterPrefabs.Leaper, 6f, 0f);
 
@@ -144,10 +146,11 @@ namespace Game.Tests
         [Fact]
         public void TheSwarmInfectsTheNearestEnemyWhichPassesItOnAndDiesAfterFourSeconds()
         {
-            var p = StartGame();
+            var p = PlayerHarness.Start();
+            Assert.DoesNotContain("NanobotSwarm", p.Execute("show"));
+            PlayerHarness.StartSurvival(p);
             var snake = Spawn(MonsterPrefabs.Snake, -5f, 3f);
             var roach = Spawn(MonsterPrefabs.Roach, -5f, 1f);
-            UnityEngine.Object.Instantiate(MonsterPrefabs.NanobotSwarm, new Vector3(-7f, 4.5f, 0f), Quaternion.identity);
 
             WaitFor(p, () => snake.IsInfected);
             float infected = Time.time;
