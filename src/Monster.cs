@@ -129,7 +129,7 @@ namespace ColonialDefense
         {
             _hasLevelEnded = true;
             StopAllCoroutines();
-            _spriteAnimator.PlaybackRate = 0.0f;
+            GetComponentInChildren<SpriteAnimator>().PlaybackRate = 0.0f;
         }
         public virtual void OnTap()
         {

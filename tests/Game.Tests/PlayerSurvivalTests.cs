@@ -77,6 +77,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARunStillEndsWhenAMonsterIsSpawnedInTheFrameTheVehicleFalls()
+        {
+            var p = PlayerHarness.Start();
+            StartSurvival(p);
+            p.Execute("wait 4");
+            var vehicle = UnityEngine.Object.FindObjectOfType<Vehicle>();
+            MonsterManager.Instance.SpawnMonster(MonsterPrefabs.Snake, new Vector3(6f, 3f, 0f));
+            Monster spawned = MonsterManager.Instance.LivingMonsters.Last();
+            for (int i = 0; i < 3; i++)
+            {
+                vehicle.OnTakeDamage(spawned);
+            }
+
+            p.Execute("wait 3");
+            string end = p.Execute("show");
+            Assert.Contains("lives 4/5", end);
+            Assert.Contains("SurvivalOverText", end);
+            Assert.Contains("input NameInput: \"Player\"", end);
+        }
+
+        [Fact]
         public void AnInterstitialIsShownAndClosedBeforeEachGameScene()
         {
             var p = PlayerHarness.Start();
