@@ -23,7 +23,7 @@ namespace GamePlayer
 
             Ui.Node("MonsterManager", null, typeof(MonsterManager));
             // The nanobot swarm waits at the top until the first enemy comes.
-            ((GameObject)Object.Instantiate(MonsterPrefabs.NanobotSwarm, new Vector3(0f, 4f, 0f), Quaternion.identity)).name = "NanobotSwarm";
+            Place(MonsterPrefabs.NanobotSwarm, "NanobotSwarm", 0f, 4f);
             var blood = Ui.Node("BloodManager", null, typeof(BloodManager)).GetComponent<BloodManager>();
             blood.BloodPrefabs = MonsterPrefabs.BloodSplats;
             blood.SplatSounds = new[] { Ui.Sound("Splat") };
@@ -103,9 +103,15 @@ namespace GamePlayer
 
         private static Vehicle MakeVehicle(string name, float x, float y)
         {
-            var go = (GameObject)Object.Instantiate(LevelPrefabs.Vehicle, new Vector3(x, y, 0f), Quaternion.identity);
+            return Place(LevelPrefabs.Vehicle, name, x, y).GetComponent<Vehicle>();
+        }
+
+        /// <summary>A copy of a prefab placed in the scene under its own name.</summary>
+        private static GameObject Place(GameObject prefab, string name, float x, float y)
+        {
+            var go = (GameObject)Object.Instantiate(prefab, new Vector3(x, y, 0f), Quaternion.identity);
             go.name = name;
-            return go.GetComponent<Vehicle>();
+            return go;
         }
 
         /// <summary>
