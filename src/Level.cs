@@ -118,6 +118,7 @@ namespace ColonialDefense
         {
             // Stop the level
             _currentWave = null;
+            StopAllCoroutines();
         }
 		
 		protected virtual void AdvanceWave()

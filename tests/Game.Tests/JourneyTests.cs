@@ -85,6 +85,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LosingLevel1AfterItsLastWaveWhileAMonsterLivesOnlyFailsAndLeavesLevel2Locked()
+        {
+            var p = PlayerHarness.Start();
+            p.Execute("press Level1");
+            CloseTutorial(p, 2);
+            p.Execute("wait 19.5");
+            var vehicle = Object.FindObjectOfType<Vehicle>();
+            MonsterManager.Instance.SpawnMonster(MonsterPrefabs.Snake, new Vector3(6f, 3f, 0f));
+            for (int i = 0; i < 3; i++)
+            {
+                vehicle.OnTakeDamage(MonsterManager.Instance.LivingMonsters.Last());
+            }
+
+            Assert.Contains("LevelFailedText: \"Level failed\"", Play(p, "LevelFailedText", false));
+            p.Execute("wait 3");
+            Assert.DoesNotContain("WeaponUnlockedPopup", p.Execute("show"));
+            p.Execute("press Menu");
+            Assert.Contains(" Level2(not interactable)", p.Execute("show"));
+        }
+
+        [Fact]
         public void TheHalfwayDropShowsALockedWeaponAndTappingItUnlocksItsSlot()
         {
             var p = PlayerHarness.Start();
