@@ -91,12 +91,7 @@ namespace Game.Tests
             p.Execute("press Level1");
             CloseTutorial(p, 2);
             p.Execute("wait 19.5");
-            var vehicle = Object.FindObjectOfType<Vehicle>();
-            MonsterManager.Instance.SpawnMonster(MonsterPrefabs.Snake, new Vector3(6f, 3f, 0f));
-            for (int i = 0; i < 3; i++)
-            {
-                vehicle.OnTakeDamage(MonsterManager.Instance.LivingMonsters.Last());
-            }
+            PlayerHarness.SpawnASnakeAndWreckTheVehicle();
 
             Assert.Contains("LevelFailedText: \"Level failed\"", Play(p, "LevelFailedText", false));
             p.Execute("wait 3");

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using ColonialDefense;
 using GamePlayer;
@@ -39,6 +40,18 @@ namespace Game.Tests
             while (p.Execute("show").Contains("TutorialClose"))
             {
                 p.Execute("press TutorialClose");
+            }
+        }
+
+        /// <summary>Spawns a snake at (6, 3) and wrecks the vehicle with it in the same frame.</summary>
+        public static void SpawnASnakeAndWreckTheVehicle()
+        {
+            var vehicle = UnityEngine.Object.FindObjectOfType<Vehicle>();
+            MonsterManager.Instance.SpawnMonster(MonsterPrefabs.Snake, new Vector3(6f, 3f, 0f));
+            Monster spawned = MonsterManager.Instance.LivingMonsters.Last();
+            for (int i = 0; i < 3; i++)
+            {
+                vehicle.OnTakeDamage(spawned);
             }
         }
 

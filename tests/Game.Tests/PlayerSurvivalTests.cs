@@ -82,13 +82,7 @@ namespace Game.Tests
             var p = PlayerHarness.Start();
             StartSurvival(p);
             p.Execute("wait 4");
-            var vehicle = UnityEngine.Object.FindObjectOfType<Vehicle>();
-            MonsterManager.Instance.SpawnMonster(MonsterPrefabs.Snake, new Vector3(6f, 3f, 0f));
-            Monster spawned = MonsterManager.Instance.LivingMonsters.Last();
-            for (int i = 0; i < 3; i++)
-            {
-                vehicle.OnTakeDamage(spawned);
-            }
+            PlayerHarness.SpawnASnakeAndWreckTheVehicle();
 
             p.Execute("wait 3");
             string end = p.Execute("show");
