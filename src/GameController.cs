@@ -184,13 +184,14 @@ namespace ColonialDefense
 			Level.Instance = null;
 
             ElapsedGameTime = 0f;
+            _stopGameTimer = true;
             _countdown = GameObject.FindObjectOfType<Countdown>();
             _levelController = GameObject.FindObjectOfType<LevelController>();
             _endOfLevelScreen = GameObject.FindObjectOfType<EndOfLevelScreenController>();
             
-            // With ads removed, setup runs at once; otherwise an ad is shown first and setup waits
-            // for it to close.
-            if (IAPManager.Instance.NoAds)
+            // In GameScene, with ads removed, setup runs at once; otherwise an ad is shown first and
+            // setup waits for it to close.
+            if (IAPManager.Instance.NoAds && Application.loadedLevelName == "GameScene")
             {
                 PostAdOnLevelLoad();
                 return;
@@ -396,8 +397,8 @@ namespace ColonialDefense
         }
 
         /// <summary>
-        /// Counts real play time only between countdown end and the win or loss that sets the stop
-        /// flag.
+        /// Counts real play time only between countdown end and the win, loss or scene load that
+        /// sets the stop flag.
         /// </summary>
         private IEnumerator GameplayTimer()
         {

@@ -92,7 +92,7 @@ namespace ColonialDefense {
         #region LEADERBOARD WRITE API
         public void UploadNewScore(string playerName, int score) {
 			var device_id = GetDeviceID();
-			var args = string.Format("?ac=syncSurvival&device_id={0}&score={1}&name={2}", device_id, score, playerName);
+			var args = string.Format("?ac=syncSurvival&device_id={0}&score={1}&name={2}", device_id, score, WWW.EscapeURL(playerName));
 			var request = WebRequest.Create(LEEADERBOARD_API_ADDRESS + args);
 			request.Timeout = 5 * 1000;
 			try {
@@ -103,7 +103,7 @@ namespace ColonialDefense {
 					}
 				}
 
-				args = string.Format("?ac=updateName&device_id={0}&name={1}", device_id, playerName);
+				args = string.Format("?ac=updateName&device_id={0}&name={1}", device_id, WWW.EscapeURL(playerName));
 				request = WebRequest.Create(LEEADERBOARD_API_ADDRESS + args);
 				using ( Stream stream = request.GetResponse().GetResponseStream() ) {
 					using ( var reader = new StreamReader(stream) ) {
@@ -120,7 +120,7 @@ namespace ColonialDefense {
 
         IEnumerator UploadNewScoreProcedure(string playerName, int score) {
             var device_id = GetDeviceID();
-            var args = string.Format("?ac=syncSurvival&device_id={0}&score={1}&name={2}", device_id, score, playerName);
+            var args = string.Format("?ac=syncSurvival&device_id={0}&score={1}&name={2}", device_id, score, WWW.EscapeURL(playerName));
             var url = LEEADERBOARD_API_ADDRESS + args;
             var reqeust = new WWW(url);
             yield return reqeust;
@@ -130,7 +130,7 @@ namespace ColonialDefense {
                 readout = reqeust.text;
             }
 
-            args = string.Format("?ac=updateName&device_id={0}&name={1}", device_id, playerName);
+            args = string.Format("?ac=updateName&device_id={0}&name={1}", device_id, WWW.EscapeURL(playerName));
             url = LEEADERBOARD_API_ADDRESS + args;
             reqeust = new WWW(url);
             yield return reqeust;
@@ -182,6 +182,9 @@ namespace ColonialDefense {
             yield return request;
 
             if ( !string.IsNullOrEmpty(request.error) ) {
+                if ( getMyRecordCallback != null ) {
+                    getMyRecordCallback(null);
+                }
                 yield break;
             }
 

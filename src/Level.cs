@@ -78,6 +78,11 @@ namespace ColonialDefense
 			// longer needed.
 			AudioUtilities.Instance.OnBGMEnd += ShuffleBGM;
 		}
+
+		void OnDestroy() {
+			if (AudioUtilities.Instance != null)
+				AudioUtilities.Instance.OnBGMEnd -= ShuffleBGM;
+		}
 		
 		protected bool _hasStarted;
 

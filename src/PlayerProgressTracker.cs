@@ -255,7 +255,23 @@ namespace ColonialDefense
 
                 using (var saveFile = new FileStream(SaveFilePath, FileMode.Open))
                 {
-                    var playerSave = formatter.Deserialize(saveFile) as PlayerProgress;
+                    PlayerProgress playerSave = null;
+                    try
+                    {
+                        playerSave = formatter.Deserialize(saveFile) as PlayerProgress;
+                    }
+                    catch (Exception)
+                    {
+                    }
+
+                    // An empty or cut-off save can't be read: it is replaced by a new one.
+                    if (playerSave == null)
+                    {
+                        saveFile.Close();
+                        info.Delete();
+                        LoadData();
+                        return;
+                    }
 
                     if (playerSave.UnlockedWeaponTypes == null)
                     {
@@ -285,7 +301,7 @@ namespace ColonialDefense
 
         void SaveData()
         {
-            var saveFile = new FileStream(SaveFilePath, FileMode.OpenOrCreate);
+            var saveFile = new FileStream(SaveFilePath, FileMode.Create);
 
             var formatter = new BinaryFormatter();
             formatter.Serialize(saveFile, PlayerSave);

@@ -27,6 +27,11 @@ namespace ColonialDefense
             AppSettings.Instance.OnSettingsChanged += OnSettingsChanged;
         }
 
+        private void OnDestroy()
+        {
+            AppSettings.Instance.OnSettingsChanged -= OnSettingsChanged;
+        }
+
         #endregion
 
         #region Public methods

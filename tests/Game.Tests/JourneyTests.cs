@@ -1,13 +1,18 @@
+using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using ColonialDefense;
 using GamePlayer;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
-    /// <summary>Jobs 3, 8 and 17 typed into the player: journey levels, the halfway drop, tutorials.</summary>
+    /// <summary>Jobs 3, 8, 11, 15 and 17 typed into the player: journey levels, the halfway drop, ads removed, the journey sheet, tutorials.</summary>
     public class JourneyTests
     {
         private static void Tap(GamePlayer.Player p, Vector3 at)
@@ -98,6 +103,47 @@ namespace Game.Tests
             Assert.DoesNotContain("WeaponUnlockedPopup", p.Execute("show"));
             p.Execute("press Menu");
             Assert.Contains(" Level2(not interactable)", p.Execute("show"));
+        }
+
+        [Fact]
+        public void WithAdsRemovedTheLastLevelsNextLevelLeadsBackToTheMenu()
+        {
+            string data = PlayerHarness.NewDataFolder();
+            PlayerHarness.Start("Android", data);
+            PlayerProgressTracker.Instance.GetLevelRecord(6).IsUnlocked = true;
+            PlayerProgressTracker.Instance.SaveAllData();
+            var p = PlayerHarness.Start("Android", data);
+            var counts = (Dictionary<string, int>)typeof(Unibiller).GetField("_purchaseCounts", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            try
+            {
+                Unibiller.RecordPurchaseForTest("NoAds");
+                p.Execute("press Level6");
+                GameController.Instance.OnWavesOverAndMonstersDead();
+                string menu = p.Execute("press NextLevel");
+                Assert.Contains("scene: MainMenu", menu);
+                Assert.DoesNotContain("ERROR", menu);
+            }
+            finally
+            {
+                counts.Clear();
+            }
+        }
+
+        [Fact]
+        public void JourneyLevelsAreRebuiltFromALocalSheetWithWindowsLineEndsAndABlankRow()
+        {
+            string data = PlayerHarness.NewDataFolder();
+            Directory.CreateDirectory(data);
+            var rows = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sheets", "Game Modes Difficulty - Story All.csv")).Split('\n').ToList();
+            rows.Insert(2, "");
+            File.WriteAllText(Path.Combine(data, "JourneyLevels.csv"), string.Join("\r\n", rows));
+
+            var p = PlayerHarness.Start("Android", data);
+            p.Execute("wait 4");
+            p.Execute("press Level1");
+            CloseTutorial(p, 2);
+            p.Execute("wait 3.5");
+            Assert.Contains("WaveText: \"1/2\"", p.Execute("show"));
         }
 
         [Fact]

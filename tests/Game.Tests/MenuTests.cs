@@ -119,6 +119,13 @@ namespace Game.Tests
             p = PlayerHarness.Start("Android", data);
             p.Execute("press Survival");
             Assert.DoesNotContain("TutorialClose", p.Execute("show"));
+
+            // A save cut off mid-write starts the game afresh.
+            string save = Path.Combine(data, "PlayerSave.bin");
+            File.WriteAllBytes(save, File.ReadAllBytes(save).Take(100).ToArray());
+            p = PlayerHarness.Start("Android", data);
+            p.Execute("press Survival");
+            Assert.Contains("TutorialClose", p.Execute("show"));
         }
 
         [Fact]
@@ -147,6 +154,17 @@ namespace Game.Tests
             p.Execute("press Pause");
             Assert.Contains("scene: MainMenu", p.Execute("press Quit"));
             Assert.Equal(1f, Time.timeScale);
+
+            // A run quit mid-play takes its music and play timer with it.
+            p.Execute("press Survival");
+            p.Execute("wait 5");
+            p.Execute("press Pause");
+            p.Execute("press Quit");
+            p.Execute("wait 121");
+            Assert.Contains("sounds:\n", p.Execute("show"));
+            p.Execute("press Survival");
+            p.Execute("wait 13");
+            Assert.InRange(GameController.Instance.ElapsedGameTime, 9.5f, 10.5f);
         }
     }
 }

@@ -74,20 +74,20 @@ namespace Game.Tests
             LeaderboardManager board = LeaderboardManager.Instance;
             string device = board.GetDeviceID();
 
-            board.UploadNewScoreNew("Ann Lee", 420);
+            board.UploadNewScoreNew("Ann Lee & Co", 420);
             LeaderboardEntry mine = null;
             StepUntil(() => (mine = MyRecord()) != null);
-            Assert.Equal(new[] { "Ann Lee", "420", device }, new[] { mine.name, mine.score, mine.device_id });
+            Assert.Equal(new[] { "Ann Lee & Co", "420", device }, new[] { mine.name, mine.score, mine.device_id });
             Assert.Equal(420, board.MyBestScore);
 
             // A lower score keeps the best and renames; the top nine is read as the end screen reads it.
-            board.UploadNewScore("Ann", 100);
-            Assert.Equal(new[] { "Ann", "420" }, new[] { board.GetMyRecord().name, board.GetMyRecord().score });
+            board.UploadNewScore("Ann & Bo", 100);
+            Assert.Equal(new[] { "Ann & Bo", "420" }, new[] { board.GetMyRecord().name, board.GetMyRecord().score });
 #pragma warning disable CS0612 // obsolete, yet it is the call GameController makes
             Leaderboard top = board.FetchCurrentLeaderboard();
 #pragma warning restore CS0612
             Assert.Equal(9, top.top9.Length);
-            Assert.Equal(new[] { "Ann", "420", device }, new[] { top.top9[0].name, top.top9[0].score, top.top9[0].device_id });
+            Assert.Equal(new[] { "Ann & Bo", "420", device }, new[] { top.top9[0].name, top.top9[0].score, top.top9[0].device_id });
             Assert.Equal("0", top.top9[8].score);
         }
 
@@ -104,15 +104,27 @@ namespace Game.Tests
             StepUntil(() => File.Exists(survival) && File.Exists(Path.Combine(_dataFolder, "JourneyLevels.csv")));
             Assert.Equal(File.ReadAllText(Path.Combine(SheetFolder, "Game Modes Difficulty - Survival .csv")), File.ReadAllText(survival));
 
-            SurvivalLevel level = loader.CreateSurvivalFromLocalStore().GetComponent<SurvivalLevel>();
-            Assert.Equal(new[]
+            string[] waves =
             {
                 "Wave 1 20s: Roach 0.5 LRTB",
                 "Wave 2 20s: Roach 0.8 LR, Snake 0.4 TB",
                 "Wave 3 25s: Roach 1 LRTB, Snake 0.8 LRTB",
                 "Wave 4 25s: Roach 1 LR, Snake 1 LRTB, Digger 0.2 B",
                 "Wave 5 30s: Roach 1.2 LRTB, Snake 1.2 TB, Digger 0.3 LRTB",
-            }, level.Waves.Select(Describe).ToArray());
+            };
+            Assert.Equal(waves, loader.CreateSurvivalFromLocalStore().GetComponent<SurvivalLevel>().Waves.Select(Describe).ToArray());
+
+            // A device that writes decimals with a comma reads the sheet's dots alike.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(waves, loader.CreateSurvivalFromLocalStore().GetComponent<SurvivalLevel>().Waves.Select(Describe).ToArray());
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         private static string Describe(Wave wave)

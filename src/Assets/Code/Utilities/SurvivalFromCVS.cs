@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using ColonialDefense;
@@ -188,7 +189,7 @@ namespace Assets.Code.Utilities
                 float time;
                 // A non-numeric duration marks a header or note row, which is skipped without
                 // using a wave number.
-                success = !float.TryParse(cols[3], out time);
+                success = !float.TryParse(cols[3], NumberStyles.Float, CultureInfo.InvariantCulture, out time);
 
                 if (success)
                     continue;
@@ -208,7 +209,7 @@ namespace Assets.Code.Utilities
                     monsterSpawnCnt++;
 
                     float monsterChance;
-                    success = !float.TryParse(cols[spawnCnt], out monsterChance);
+                    success = !float.TryParse(cols[spawnCnt], NumberStyles.Float, CultureInfo.InvariantCulture, out monsterChance);
                     if (success)
                         continue;
 
@@ -313,6 +314,10 @@ namespace Assets.Code.Utilities
         {
             string[] cols = row.Split(new string[] { "," }, StringSplitOptions.None);
 
+            // Rows with fewer than 15 columns, such as a lone carriage return, are skipped.
+            if (cols.Length < 15)
+                return;
+
             string levelInfo = cols[1].ToLower();
             if (levelInfo.Contains("level"))
             {
@@ -343,7 +348,7 @@ namespace Assets.Code.Utilities
                 return;
             string duration = cols[2];
             float waveDuration; 
-            if (!float.TryParse(duration, out waveDuration))
+            if (!float.TryParse(duration, NumberStyles.Float, CultureInfo.InvariantCulture, out waveDuration))
                 return;
 
             GameObject revelRoot = new GameObject("Wave " + waveNumber, new Type[]{ typeof(Wave) });
@@ -358,7 +363,7 @@ namespace Assets.Code.Utilities
                 monsterSpawnCnt++;
 
                 float monsterChance;
-                bool success = !float.TryParse(cols[spawnCnt], out monsterChance);
+                bool success = !float.TryParse(cols[spawnCnt], NumberStyles.Float, CultureInfo.InvariantCulture, out monsterChance);
                 if (success)
                     continue;
 
