@@ -114,7 +114,7 @@ namespace ColonialDefense
                     float maxTurn = TurnSpeed * Time.deltaTime;
                     if (degreesTo < maxTurn)
                     {
-                        transform.rotation = Quaternion.LookRotation(toTarget);
+                        transform.rotation = Quaternion.Euler(new Vector3(0, 0, Mathf.Rad2Deg * Mathf.Atan2(toTarget.y, toTarget.x)));
                     }
                     else
                     {

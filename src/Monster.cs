@@ -290,7 +290,7 @@ namespace ColonialDefense
                     var maxTurn = TurnSpeed*Time.deltaTime;
                     if (degreesTo < maxTurn)
                     {
-                        transform.rotation = Quaternion.LookRotation(toTarget);
+                        transform.rotation = Quaternion.Euler(new Vector3(0, 0, RADS_TO_DEGREES * Mathf.Atan2(toTarget.y, toTarget.x)));
                     }
                     else
                     {
@@ -334,7 +334,7 @@ namespace ColonialDefense
                     var maxTurn = TurnSpeed*Time.deltaTime*4.0f;
                     if (degreesTo  < maxTurn)
                     {
-                        transform.rotation = Quaternion.LookRotation(toTarget );
+                        transform.rotation = Quaternion.Euler(new Vector3(0, 0, RADS_TO_DEGREES * Mathf.Atan2(toTarget.y, toTarget.x)));
                     }
                     else
                     {

@@ -122,6 +122,41 @@ namespace Game.Tests
             Assert.Equal(0, MonsterManager.Instance.MonstersKilled);
         }
 
+        /// <summary>How near the monster's right vector, kept in the screen plane, points at a spot.</summary>
+        private static float Facing(Monster m, Vector3 at)
+        {
+            Assert.Equal(0f, m.transform.right.z, 3);
+            return Vector3.Dot(m.transform.right, (at - m.transform.position).normalized);
+        }
+
+        [Fact]
+        public void AMonsterJustOffItsTargetTurnsOntoItInTheScreenPlane()
+        {
+            var p = StartGame();
+            UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<NanobotSwarm>().gameObject);
+            var walkers = new[] { Spawn(MonsterPrefabs.Snake, -7f, 0f), Spawn(MonsterPrefabs.Leaper, 7.5f, 1f), Spawn(MonsterPrefabs.Digger, 0f, -4.5f) };
+            var hunter = Spawn(MonsterPrefabs.Roach, 4f, 4.5f);
+            var prey = Spawn(MonsterPrefabs.Roach, 0.5f, 4f);
+            WaitFor(p, () => walkers.All(m => Facing(m, Vector3.zero) > 0.999f));
+            // 900 degrees a second is 30 a frame (120 infected), more than the 20 (or 7) left to turn.
+            foreach (var m in walkers)
+            {
+                m.TurnSpeed = 900f;
+                m.transform.rotation *= Quaternion.Euler(0f, 0f, 20f);
+            }
+            // Facing -x, the prey at (0.5, 4) lies 8 degrees to its left.
+            hunter.TurnSpeed = 900f;
+            hunter.transform.rotation = Quaternion.Euler(0f, 0f, 180f);
+            hunter.Infect(null, Color.green);
+            p.Execute("wait 0.2");
+
+            foreach (var m in walkers)
+            {
+                Assert.True(Facing(m, Vector3.zero) > 0.99f);
+            }
+            Assert.True(Facing(hunter, prey.transform.position) > 0.99f);
+        }
+
         [Fact]
         public void InfectionTargetsTheNearestUnclaimedPlainEnemy()
         {
