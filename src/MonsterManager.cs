@@ -123,15 +123,16 @@ namespace ColonialDefense
 
                 float dist = Vector3.Distance(closestTo, monster.transform.position);
                 Vector3 right = monster.transform.right;
-                Vector3 toMe = (monster.transform.position - transform.position).normalized;
+                Vector3 toMe = (monster.transform.position - closestTo).normalized;
                 float dot = Vector3.Dot(right, toMe);
-                // The facing dot runs from -1 to 1, so dotScale runs from 3 down to 1. Example: at
-                // a distance of 4 the score is 8 at dot -1 and 4 at dot 1. Only the plain distance
+                // The facing dot runs from -1 (facing the point) to 1, so dotScale runs from 1 up to
+                // 3. Example: at a distance of 4 the score is 4 at dot -1 and 8 at dot 1. The score
                 // is stored as the best value.
                 float dotScale = 3f - ((-dot) + 1);
-                if (((dist) + dist * dotScale) * .5f < closestDist)
+                float score = ((dist) + dist * dotScale) * .5f;
+                if (score < closestDist)
                 {
-                    closestDist = dist;
+                    closestDist = score;
                     closest = monster;
                 }
             }

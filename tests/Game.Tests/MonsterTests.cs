@@ -179,6 +179,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void InfectionPrefersAnEnemyFacingThePointOverANearerOneFacingAway()
+        {
+            PlayerHarness.Start();
+            var manager = new GameObject("MonsterManager", typeof(MonsterManager)).GetComponent<MonsterManager>();
+            // Both face +x: at 2 facing away the score is (2 + 2 * 3) / 2 = 4; at 3 facing the point it is 3.
+            Spawn(MonsterPrefabs.Snake, 2f, 0f);
+            var facing = Spawn(MonsterPrefabs.Snake, -3f, 0f);
+
+            Assert.Same(facing, manager.GetInfectionTarget(Vector3.zero));
+        }
+
+        [Fact]
         public void TheSwarmInfectsTheNearestEnemyWhichPassesItOnAndDiesAfterFourSeconds()
         {
             var p = PlayerHarness.Start();
