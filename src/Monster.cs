@@ -228,6 +228,7 @@ namespace ColonialDefense
             }
             else
             {
+                InfectedTarget = null;
                 StartCoroutine(WaitForInfectionTarget());
             }
         }

@@ -191,6 +191,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnInfectedMonsterLeftWithoutATargetTakesTheNextEnemyToCome()
+        {
+            var p = StartGame();
+            UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<NanobotSwarm>().gameObject);
+            var hunter = Spawn(MonsterPrefabs.Snake, -6f, 3f);
+            var prey = Spawn(MonsterPrefabs.Snake, -5.5f, 3f);
+            p.Execute("wait 0.1");
+            hunter.Infect(null, Color.green);
+            WaitFor(p, () => prey.IsInfected);
+            // With the prey gone too, no enemy is free until the next one comes.
+            prey.TakeDamage(1f);
+            p.Execute("wait 0.2");
+            var next = Spawn(MonsterPrefabs.Snake, -6f, 2.5f);
+
+            WaitFor(p, () => next.IsInfected);
+        }
+
+        [Fact]
         public void TheSwarmInfectsTheNearestEnemyWhichPassesItOnAndDiesAfterFourSeconds()
         {
             var p = PlayerHarness.Start();
