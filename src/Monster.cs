@@ -372,9 +372,9 @@ namespace ColonialDefense
         {
             var newAttackFinished = false;
             _spriteAnimator.TransistionAtEnd(FindAttackAnim());
-            // Each pass adds another handler and none are removed, so handlers pile up on the
-            // animator.
-            _spriteAnimator.OnAnimationEnd += (n) => { if (n == "Attack") newAttackFinished = true; };
+            // Each pass adds its handler and removes it once the attack has ended.
+            System.Action<string> onAttackEnd = (n) => { if (n == "Attack") newAttackFinished = true; };
+            _spriteAnimator.OnAnimationEnd += onAttackEnd;
             AudioUtilities.Play(AttackSound);
             
             while (true)
@@ -382,6 +382,7 @@ namespace ColonialDefense
                 yield return null;
                 if (newAttackFinished) break;
             }
+            _spriteAnimator.OnAnimationEnd -= onAttackEnd;
 
             Target.OnTakeDamage(this);
             StartCoroutine(AttackProcedure());
@@ -394,7 +395,8 @@ namespace ColonialDefense
         {
             var newAttackFinished = false;
             _spriteAnimator.TransistionAtEnd(FindAttackAnim());
-            _spriteAnimator.OnAnimationEnd += (n) => { if (n == "Attack") newAttackFinished = true; };
+            System.Action<string> onAttackEnd = (n) => { if (n == "Attack") newAttackFinished = true; };
+            _spriteAnimator.OnAnimationEnd += onAttackEnd;
             AudioUtilities.Play(AttackSound);
             
             while (true)
@@ -402,6 +404,7 @@ namespace ColonialDefense
                 yield return null;
                 if (newAttackFinished) break;
             }
+            _spriteAnimator.OnAnimationEnd -= onAttackEnd;
             
             if (InfectedTarget != null)
             {
