@@ -96,12 +96,14 @@ namespace ColonialDefense
 			}
 
 			// Releases the slow on every monster still inside before fading, so SlowCount is
-			// balanced even without exit events.
+			// balanced even without exit events; the fading cloud then slows no newcomer.
 			foreach (Monster monster in SlowedMonsters)
 			{
 				if (monster == null) { continue; }
 				monster.SlowCount--;
 			}
+			SlowedMonsters.Clear();
+			GetComponent<Collider2D>().enabled = false;
 			
 			float fade = 1f;
 			while (fade > 0f)

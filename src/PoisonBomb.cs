@@ -25,14 +25,13 @@ namespace ColonialDefense
             }
 
             AudioUtilities.Play(ExplodeSound);
-            // The explosion prefab is placed at the world origin, not at the bomb's position.
-            Instantiate(ExplodePrefab, Vector3.zero, transform.rotation);
+            Instantiate(ExplodePrefab, transform.position, transform.rotation);
             
             // Hack! Just turn off the sprite renderer
             renderer.enabled = false;
             
-            // The bomb is destroyed at once, so StunDelay never runs here.
-            Destroy(gameObject);
+            // The hidden bomb lives on until StunDelay releases the slow and destroys it.
+            StartCoroutine(StunDelay());
         }
 
         private IEnumerator StunDelay()
@@ -43,6 +42,7 @@ namespace ColonialDefense
             {
                 if (monster != null)
                 {
+                    monster.SlowCount--;
                 }
             }
 

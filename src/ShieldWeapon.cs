@@ -28,7 +28,7 @@ namespace ColonialDefense
             if (vehicle == null)
                 return;
 
-            if (!vehicle.CanAddShield)
+            if (this.IsSecondaryShield ? !vehicle.CanAddSecondaryShield : !vehicle.CanAddShield)
                 return;
 
             var go = (GameObject)Instantiate(this.ShieldPrefab, vehicle.transform.position, Quaternion.identity);

@@ -20,7 +20,9 @@ namespace ColonialDefense
 		public SpriteRenderer FloorSprite;
 		public SpriteRenderer AirSprite;
 
-		protected List<Monster> SlowedMonsters;
+		// Made with the cloud, not in Start: the weapon reads and ticks a cloud from the frame
+		// it is laid.
+		protected List<Monster> SlowedMonsters = new List<Monster>();
 
 		private void Start()
 		{
@@ -62,8 +64,8 @@ namespace ColonialDefense
 				if (currentMonster.CurrentDOT_ID == dotID) { continue; }
 
 				currentMonster.CurrentDOT_ID = dotID;
-				// Damage uses fixedDeltaTime although ticks are driven from Update.
-				currentMonster.Health -= this.SprayDPS * Time.fixedDeltaTime;
+				// Ticks are driven from Update, so each does one frame's share of SprayDPS.
+				currentMonster.Health -= this.SprayDPS * Time.deltaTime;
 			}
 		}
 
@@ -120,12 +122,14 @@ namespace ColonialDefense
 			}
 
 			// Releases the slow on everything still inside, since no exit events arrive for a
-			// destroyed cloud.
+			// destroyed cloud; the fading cloud then slows no newcomer and releases no one twice.
 			foreach (Monster monster in SlowedMonsters)
 			{
 				if (monster == null) { continue; }
 				monster.SlowCount--;
 			}
+			SlowedMonsters.Clear();
+			GetComponent<Collider2D>().enabled = false;
 
 			float fade = 1f;
 			while (fade > 0f)

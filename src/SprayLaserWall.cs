@@ -123,7 +123,8 @@ namespace ColonialDefense
 				
 				if (_remainingKills <= 0)
 				{
-					// Destroying only the wall leaves both pillars in the scene.
+					Destroy(PillarA);
+					Destroy(PillarB);
 					Destroy(this.gameObject);
 					return;
 				}

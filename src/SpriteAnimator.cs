@@ -277,13 +277,15 @@ namespace ColonialDefense
                     UpdateArtFrame();
                 }
 
-                // End callbacks fire before the queued animation starts, and current is cleared
-                // only when nothing is queued.
+                // Current is cleared before the end callbacks, so an animation they start stays
+                // current; the queued animation starts after them.
                 if (_hasReachedEnd)
                 {
+                    string endedName = _currentAnimation.AnimationName;
+                    _currentAnimation = null;
                     if (OnAnimationEnd != null)
                     {
-                        OnAnimationEnd(_currentAnimation.AnimationName);
+                        OnAnimationEnd(endedName);
                     }
                     if (_pendingTransistion != null)
                     {
@@ -292,7 +294,6 @@ namespace ColonialDefense
                         _pendingTransistion = null;
                         yield break;
                     }
-                    _currentAnimation = null;
                     yield break;
                 }
                 yield return null;

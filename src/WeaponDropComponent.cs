@@ -22,7 +22,10 @@ namespace ColonialDefense
         public void OnDrop(PointerEventData eventData)
         {
             // The highlight is reset before the combo is attempted.
-            ContainerImage.color = normalColor;
+            if (ContainerImage != null)
+            {
+                ContainerImage.color = normalColor;
+            }
             Sprite dropped = GetDropSprite(eventData);
             var weaponSlot = GetWeaponSlot(eventData);
             if (weaponSlot != null)

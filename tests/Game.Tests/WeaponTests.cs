@@ -166,6 +166,126 @@ namespace Game.Tests
             Assert.Equal(1f, Time.timeScale);
         }
 
+        /// <summary>A snake that stands still at x, y (Start run), and no vehicle to lose.</summary>
+        private static Monster StillSnake(GamePlayer.Player p, float x, float y)
+        {
+            foreach (var v in Object.FindObjectsOfType<Vehicle>())
+            {
+                v.CanLose = false;
+            }
+            MonsterManager.Instance.SpawnMonster(GamePlayer.MonsterPrefabs.Snake, new Vector3(x, y, 0f));
+            Monster snake = MonsterManager.Instance.LivingMonsters.Last();
+            snake.Speed = 0f;
+            p.Execute("wait 0.1");
+            return snake;
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AFadingCloudNeitherReleasesTwiceNorSlowsNewcomersForGood(bool storm)
+        {
+            var p = Survival();
+            var weapons = Object.FindObjectOfType<WeaponManager>();
+            GameObject cloud = storm ? weapons.ComboWeapons.OfType<LightningSprayWeapon>().First().SprayPrefab
+                : ((SprayWeapon)weapons.SpecialWeapons[2]).SprayPrefab;
+            Monster leaving = StillSnake(p, 3f, 2f), coming = StillSnake(p, -6f, 2f);
+            Object.Instantiate(cloud, new Vector3(3f, 2f, 0f), Quaternion.identity);
+            p.Execute("wait 0.2");
+            Assert.Equal(1, leaving.SlowCount);
+
+            p.Execute("wait 4.2"); // its four seconds are over: the one-second fade
+            Assert.Equal(0, leaving.SlowCount);
+            leaving.transform.position = new Vector3(6f, 2f, 0f);
+            coming.transform.position = new Vector3(3f, 2f, 0f);
+            p.Execute("wait 1.2");
+            Assert.Equal(0, leaving.SlowCount);
+            Assert.Equal(0, coming.SlowCount);
+        }
+
+        [Fact]
+        public void ASprayCloudHurtsBySprayDpsPerSecond()
+        {
+            var p = Survival(unlockAll: true);
+            Monster snake = StillSnake(p, 2f, 2f);
+            snake.Health = 5f;
+            ScoreManager.Instance.ModifyGems(3);
+            p.Execute("press Slot3");
+            p.Execute("swipe 1 2 3.5 2");
+            float before = snake.Health;
+            p.Execute("wait 1");
+            Assert.Equal(2f, before - snake.Health, 2); // the cloud's SprayDPS
+        }
+
+        [Fact]
+        public void StormCloudsLaidAsTheLightningTicksBreakNothing()
+        {
+            var p = Survival(unlockAll: true);
+            StillSnake(p, 0f, 2f);
+            ScoreManager.Instance.ModifyGems(6);
+            p.Execute("drag 3 6");
+            p.Execute("press ComboPopupClose");
+            string log = p.Execute("swipe -4 2 4 2") + p.Execute("wait 1.5");
+            Assert.DoesNotContain("Exception", log);
+        }
+
+        [Fact]
+        public void APoisonBombGoesOffWhereItLiesAndItsSlowWearsOff()
+        {
+            var p = Survival();
+            Monster snake = StillSnake(p, 3f, 2f);
+            var bomb = Object.FindObjectOfType<WeaponManager>().ComboWeapons.OfType<PoisonBombWeapon>().First().BombPrefab;
+            Object.Instantiate(bomb, new Vector3(3f, 2f, 0f), Quaternion.identity);
+            p.Execute("wait 0.7");
+            Assert.Equal(1, snake.SlowCount);
+            Assert.Equal(new Vector3(3f, 2f, 0f), Object.FindObjectOfType<MainHazeExpand>().transform.position);
+
+            p.Execute("wait 2");
+            Assert.Equal(0, snake.SlowCount);
+        }
+
+        [Fact]
+        public void ALaserWallThatSpendsItsKillsTakesItsPillarsWithIt()
+        {
+            var p = Survival(unlockAll: true);
+            for (int i = 0; i < 16; i++)
+            {
+                StillSnake(p, -3f + 0.4f * i, 2f);
+            }
+            ScoreManager.Instance.ModifyGems(6);
+            p.Execute("drag 3 1");
+            p.Execute("press ComboPopupClose");
+            p.Execute("swipe -3.5 2.2 3.5 2.2");
+            p.Execute("wait 0.2");
+            string show = p.Execute("show");
+            Assert.DoesNotContain("LaserWall(Clone)", show);
+            Assert.DoesNotContain("LaserPillar(Clone)", show);
+        }
+
+        [Fact]
+        public void ADropOnASlotWithoutItsContainerImageStillFormsTheCombo()
+        {
+            var p = Survival();
+            Object.FindObjectsOfType<WeaponDropComponent>().First(d => d.name == "Slot6").ContainerImage = null;
+            ScoreManager.Instance.ModifyGems(6);
+            p.Execute("drag 1 6");
+            Assert.IsType<LightningLaserWeapon>(Object.FindObjectOfType<WeaponManager>().CurrentWeapon);
+        }
+
+        [Fact]
+        public void AnEndHandlerThatStartsAnotherAnimationKeepsItPlaying()
+        {
+            var p = PlayerHarness.Start();
+            var go = new GameObject("Animated");
+            SpriteAnimation once = GamePlayer.MonsterPrefabs.Anim(go, "Once", "Once", 2, 12f, false);
+            SpriteAnimation loop = GamePlayer.MonsterPrefabs.Anim(go, "Loop", "Loop", 2, 12f, true);
+            var animator = go.AddComponent<SpriteAnimator>();
+            animator.OnAnimationEnd += n => animator.PlayAnimation(loop);
+            animator.PlayAnimation(once);
+            Assert.DoesNotContain("Exception", p.Execute("wait 0.5"));
+            Assert.Same(loop, animator.CurrentAnimation);
+        }
+
         [Fact]
         public void RefusedPurchasesAndCombosCostNothing()
         {
