@@ -13,8 +13,17 @@ namespace ColonialDefense
         public float Radius = 6.0f;
         public float Damage = 2.0f;
 
+        private bool _hasExploded;
+
         private void Explode()
         {
+            // A second hit before the shield is gone sets off nothing more.
+            if (this._hasExploded)
+            {
+                return;
+            }
+            this._hasExploded = true;
+
             // Every monster collider in range is hit, whether enemy or not.
             Collider2D[] cols = Physics2D.OverlapCircleAll(transform.position.ToV2(), this.Radius, LayerMasks.Monster);
             foreach (Collider2D col in cols)

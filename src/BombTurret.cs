@@ -54,7 +54,7 @@ namespace ColonialDefense
 
 				StartCoroutine(RingAnimation());
 
-				Instantiate(DustPrefab, this.transform.position, Quaternion.identity);
+				Instantiate(DustPrefab, explosionPosition, Quaternion.identity);
 
 				AudioUtilities.Play(ExplosionSound, 1f);
 			}

@@ -116,7 +116,7 @@ namespace ColonialDefense
         public void OnDrawGizmos()
         {
             Gizmos.color = Color.yellow;
-            if (_currentSwipe.Points.Count < 2)
+            if (_currentSwipe == null || _currentSwipe.Points.Count < 2)
             {
                 return;
             }

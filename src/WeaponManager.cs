@@ -50,6 +50,7 @@ namespace ColonialDefense
         /// </summary>
         public Type OnlyValidType;
         private bool _isCurrentWeaponCombo;
+        private bool _hasComboTutorialHandlers;
 
         private void Awake()
         {
@@ -367,18 +368,21 @@ namespace ColonialDefense
                 player.ComboWeaponTutorialsSeen.Add(comboWeapon.GetType());
                 PlayerProgressTracker.Instance.SaveAllData();
 
-                // Handlers are added each time a new combo tutorial shows and never removed, so
-                // they build up across combos.
-                ComboTutorial.OnPopupClosed += () =>
+                // Handlers are added with the first combo tutorial only, so they never build up.
+                if (!_hasComboTutorialHandlers)
                 {
-                    CanUseWeapons = true;
-                    PuaseManager.UnPauseGame();
-                };
-                ComboTutorial.OnPopupOpen += () =>
-                {
-                    CanUseWeapons = false;
-                    PuaseManager.PauseGame();
-                };
+                    _hasComboTutorialHandlers = true;
+                    ComboTutorial.OnPopupClosed += () =>
+                    {
+                        CanUseWeapons = true;
+                        PuaseManager.UnPauseGame();
+                    };
+                    ComboTutorial.OnPopupOpen += () =>
+                    {
+                        CanUseWeapons = false;
+                        PuaseManager.PauseGame();
+                    };
+                }
 
                 ComboTutorial.ShowCombo(comboWeapon.NiceName, comboWeapon.Discription, 
                     weaponA.UISpriteEnabled, weaponB.UISpriteEnabled);
