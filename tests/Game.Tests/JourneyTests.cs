@@ -1,9 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using ColonialDefense;
 using GamePlayer;
 using UnityEngine;
@@ -113,7 +111,6 @@ namespace Game.Tests
             PlayerProgressTracker.Instance.GetLevelRecord(6).IsUnlocked = true;
             PlayerProgressTracker.Instance.SaveAllData();
             var p = PlayerHarness.Start("Android", data);
-            var counts = (Dictionary<string, int>)typeof(Unibiller).GetField("_purchaseCounts", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
             try
             {
                 Unibiller.RecordPurchaseForTest("NoAds");
@@ -125,7 +122,7 @@ namespace Game.Tests
             }
             finally
             {
-                counts.Clear();
+                PlayerHarness.PurchaseCounts.Clear();
             }
         }
 

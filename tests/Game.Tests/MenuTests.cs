@@ -66,7 +66,6 @@ namespace Game.Tests
             Assert.Contains(offered, p.Execute("show"));
             Assert.False(IAPManager.Instance.NoAds || IAPManager.Instance.AllWeapons || IAPManager.Instance.UnlimmitedLives);
 
-            var counts = (Dictionary<string, int>)typeof(Unibiller).GetField("_purchaseCounts", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
             try
             {
                 Unibiller.RecordPurchaseForTest("NoAds");
@@ -81,7 +80,7 @@ namespace Game.Tests
             }
             finally
             {
-                counts.Clear();
+                PlayerHarness.PurchaseCounts.Clear();
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -53,6 +54,12 @@ namespace Game.Tests
             {
                 vehicle.OnTakeDamage(spawned);
             }
+        }
+
+        /// <summary>The billing stand-in's purchase record: tests that buy clear it when done.</summary>
+        public static Dictionary<string, int> PurchaseCounts
+        {
+            get { return (Dictionary<string, int>)typeof(Unibiller).GetField("_purchaseCounts", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null); }
         }
 
         public static string NewDataFolder()
