@@ -97,8 +97,7 @@ namespace ColonialDefense
                 return;
             }
 
-            RuntimePlatform platform = Application.platform;
-            switch (platform)
+            switch (Application.platform)
             {
                 case RuntimePlatform.IPhonePlayer:
                     _add = new InterstitialAd(IOS_ADD_ID);
