@@ -174,8 +174,8 @@ namespace Assets.Code.Utilities
         public GameObject CreateSurvivalFromCVS(string csv)
         {
             var rows = csv.Split('\n');
-            GameObject surivalRoot = new GameObject("Survival Levels(generated)");
-            SurvivalLevel level = surivalRoot.AddComponent<SurvivalLevel>();
+            GameObject survivalRoot = new GameObject("Survival Levels(generated)");
+            SurvivalLevel level = survivalRoot.AddComponent<SurvivalLevel>();
             level.LevelMusic = SurvivalMusic;
             int waveCounter = 1;
             foreach (string rowData in rows)
@@ -185,20 +185,20 @@ namespace Assets.Code.Utilities
                 // Rows with fewer than 16 columns, such as blank lines, are skipped.
                 if (cols.Length < 16)
                     continue;
-                bool success = false;
+                bool parseFailed = false;
                 float time;
                 // A non-numeric duration marks a header or note row, which is skipped without
                 // using a wave number.
-                success = !float.TryParse(cols[3], NumberStyles.Float, CultureInfo.InvariantCulture, out time);
+                parseFailed = !float.TryParse(cols[3], NumberStyles.Float, CultureInfo.InvariantCulture, out time);
 
-                if (success)
+                if (parseFailed)
                     continue;
 
                 // waveCounter only advances for accepted rows, so names run Wave 1, Wave 2, …
                 // without gaps.
-                GameObject revelRoot = new GameObject(string.Format("Wave {0}", waveCounter));
-                revelRoot.transform.parent = surivalRoot.transform;
-                Wave wave = revelRoot.AddComponent<Wave>();
+                GameObject waveRoot = new GameObject(string.Format("Wave {0}", waveCounter));
+                waveRoot.transform.parent = survivalRoot.transform;
+                Wave wave = waveRoot.AddComponent<Wave>();
                 wave.Duration = time;
 
                 int spawnCnt = 4;
@@ -209,15 +209,15 @@ namespace Assets.Code.Utilities
                     monsterSpawnCnt++;
 
                     float monsterChance;
-                    success = !float.TryParse(cols[spawnCnt], NumberStyles.Float, CultureInfo.InvariantCulture, out monsterChance);
-                    if (success)
+                    parseFailed = !float.TryParse(cols[spawnCnt], NumberStyles.Float, CultureInfo.InvariantCulture, out monsterChance);
+                    if (parseFailed)
                         continue;
 
                     // Zero, negative or non-numeric rates leave that monster out of the wave.
                     if (monsterChance <= 0)
                         continue;
 
-                    WaveSpawn spawn = revelRoot.AddComponent<WaveSpawn>();
+                    WaveSpawn spawn = waveRoot.AddComponent<WaveSpawn>();
                     spawn.Monster = MonsterPrefabs[monsterSpawnCnt];
                     // Sheet value is scaled per monster, e.g. rate 0.5 with factor 2 gives 1 spawn
                     // per second.
@@ -254,7 +254,7 @@ namespace Assets.Code.Utilities
             }
             if (level != null)
                 level.PostLoad();
-            return surivalRoot;
+            return survivalRoot;
         }
 
         public void UpdateJourneyLevelsFromClipboard(GameObject[] baseLevels)
@@ -351,9 +351,9 @@ namespace Assets.Code.Utilities
             if (!float.TryParse(duration, NumberStyles.Float, CultureInfo.InvariantCulture, out waveDuration))
                 return;
 
-            GameObject revelRoot = new GameObject("Wave " + waveNumber, new Type[]{ typeof(Wave) });
-            revelRoot.transform.parent = state.CurrentModTarget.transform;
-            Wave waveGen = revelRoot.GetComponent<Wave>();
+            GameObject waveRoot = new GameObject("Wave " + waveNumber, new Type[]{ typeof(Wave) });
+            waveRoot.transform.parent = state.CurrentModTarget.transform;
+            Wave waveGen = waveRoot.GetComponent<Wave>();
             waveGen.Duration = waveDuration;
 
             int spawnCnt = 3;
@@ -363,14 +363,14 @@ namespace Assets.Code.Utilities
                 monsterSpawnCnt++;
 
                 float monsterChance;
-                bool success = !float.TryParse(cols[spawnCnt], NumberStyles.Float, CultureInfo.InvariantCulture, out monsterChance);
-                if (success)
+                bool parseFailed = !float.TryParse(cols[spawnCnt], NumberStyles.Float, CultureInfo.InvariantCulture, out monsterChance);
+                if (parseFailed)
                     continue;
 
                 if (monsterChance <= 0)
                     continue;
 
-                WaveSpawn spawn = revelRoot.AddComponent<WaveSpawn>();
+                WaveSpawn spawn = waveRoot.AddComponent<WaveSpawn>();
                 spawn.Monster = MonsterPrefabs[monsterSpawnCnt];
                 spawn.SpawnsPerSecond = monsterChance * MonsterSpawnFactors[monsterSpawnCnt];
 
