@@ -70,7 +70,7 @@ namespace ColonialDefense
             _pendingSplatRequests.Clear();
         }
 
-        private void SpatAtPosition(Vector2 posiion)
+        private void SpatAtPosition(Vector2 position)
         {
             // When the pool is empty the request is dropped; no new splats are made past
             // MaxBloodSplats.
@@ -81,7 +81,7 @@ namespace ColonialDefense
             var splat = _bloodPrefabStack.Pop();
             splat.gameObject.SetActive(true);
             splat.Reset();
-            splat.transform.position = posiion.ToV3();
+            splat.transform.position = position.ToV3();
             splat.transform.rotation = QuaterionExtentions.Random2D();
         }
 
