@@ -43,8 +43,7 @@ namespace ColonialDefense
             if(_isArmed)
                 return;
 
-            var obj = other.gameObject;
-            var monster = obj.GetComponent<Monster>();
+            var monster = other.gameObject.GetComponent<Monster>();
             if(monster == null)
                 return;
             else
