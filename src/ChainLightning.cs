@@ -110,12 +110,12 @@ namespace ColonialDefense
                 var toNext = target.transform.position - this.transform.position;
                 var angle = Mathf.Rad2Deg * Mathf.Atan2(toNext.y, toNext.x);
                 var rot = Quaternion.Euler(0f, 0f, angle);
-                var obj = Instantiate(this.SparkPrefab, this.transform.position, rot) as GameObject;
+                var spark = Instantiate(this.SparkPrefab, this.transform.position, rot) as GameObject;
                 var dist = toNext.magnitude;
                 // Stretches the spark along its length; with the default 3.4 a 6.8 hop gives scale
                 // 2.
                 var scale = dist / this.SparkPrefabLength;
-                obj.transform.localScale = new Vector3(scale, 1f, 1f);
+                spark.transform.localScale = new Vector3(scale, 1f, 1f);
 
                 // Jumps to the target before the next search, so the next hop is measured from
                 // there.
