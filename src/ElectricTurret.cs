@@ -45,8 +45,8 @@ namespace ColonialDefense
                     Instantiate
                         (LightningPrefab, transform.parent.position, Quaternion.identity) as
                     GameObject;
-                ChainLightning chainLighting = lightningObj.GetComponent<ChainLightning>();
-                chainLighting.AttackTarget(monster);
+                ChainLightning chainLightning = lightningObj.GetComponent<ChainLightning>();
+                chainLightning.AttackTarget(monster);
 
                 _remainingKills--;
 
@@ -71,8 +71,8 @@ namespace ColonialDefense
             SpriteRenderer sprite = sparkObj.GetComponent<SpriteRenderer>();
             Quaternion baseRot = sparkObj.transform.rotation;
 
-            Quaternion mirrorQuat = Quaternion.Euler(180, 0, 0);
-            Quaternion mirrorQuat2 = Quaternion.Euler(0, 180, 180);
+            Quaternion mirrorX = Quaternion.Euler(180, 0, 0);
+            Quaternion mirrorYZ = Quaternion.Euler(0, 180, 180);
 
             while (true)
             {
@@ -91,9 +91,9 @@ namespace ColonialDefense
                     // Each mirror is applied with a coin flip, giving four flip combinations of
                     // the same sprite.
                     if (Random.Range(0, 2) == 0)
-                        newRot *= mirrorQuat;
+                        newRot *= mirrorX;
                     if (Random.Range(0, 2) == 0)
-                        newRot *= mirrorQuat2;
+                        newRot *= mirrorYZ;
 
                     sparkObj.transform.rotation = newRot;
                     
