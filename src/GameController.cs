@@ -453,8 +453,6 @@ namespace ColonialDefense
             switch (GameMode)
             {
                 case EGameMode.Journey:
-                    var save = PlayerProgressTracker.Instance.PlayerSave;
-
                     // Unlocks the next level; a null record means there is none, for example after
                     // the last level.
                     var levelRecord = PlayerProgressTracker.Instance.GetLevelRecord(_currentJourneyLevel + 1);
@@ -486,15 +484,15 @@ namespace ColonialDefense
                     if (_currentLevel.WeaponUnlocked != null)
                     {
                         Debug.Log("Weapon unlock is " + _currentLevel.WeaponUnlocked);
-                        var save2 = PlayerProgressTracker.Instance.PlayerSave;
+                        var save = PlayerProgressTracker.Instance.PlayerSave;
                         // Each weapon type is unlocked once; already owned types skip the popup
                         // and go straight to scores.
-                        if (!save2.UnlockedWeaponTypes.Contains(_currentLevel.WeaponUnlocked.GetType()))
+                        if (!save.UnlockedWeaponTypes.Contains(_currentLevel.WeaponUnlocked.GetType()))
                         {
                             if (_weaponPopup != null)
                             {
                                 Debug.Log("Weapon popup is OK");
-                                save2.UnlockedWeaponTypes.Add(_currentLevel.WeaponUnlocked.GetType());
+                                save.UnlockedWeaponTypes.Add(_currentLevel.WeaponUnlocked.GetType());
                                 PlayerProgressTracker.Instance.SaveAllData();
                                 _weaponPopup.OnPopupClosed += OnNewWeaponPopupClosed;
                                 _weaponPopup.Show(_currentLevel.WeaponUnlocked.NiceName, _currentLevel.WeaponUnlocked.Discription, _currentLevel.WeaponUnlocked.UISpriteEnabled);
