@@ -128,15 +128,15 @@ namespace ColonialDefense
 
             // Sort Gameplay levels
             JournyLevels = JournyLevels.OrderBy(w => int.Parse(w.name.Replace("Level", string.Empty))).ToArray();
-            var newInits = new List<GameObject>();
+            var levelCopies = new List<GameObject>();
             foreach (var level in JournyLevels)
             {
                 var instance = Instantiate(level) as GameObject;
-                newInits.Add(instance);
+                levelCopies.Add(instance);
                 instance.transform.parent = transform;
             }
 
-            JournyLevels = newInits.ToArray();
+            JournyLevels = levelCopies.ToArray();
 
             if (SurvivalWebLoader != null)
             {
@@ -259,17 +259,17 @@ namespace ColonialDefense
                     break;
 
                 case EGameMode.Survival:
-                    GameObject surivalTemp = null;
+                    GameObject survivalObject = null;
                     if (SurvivalWebLoader != null)
                     {
-                        surivalTemp = SurvivalWebLoader.CreateSurvivalFromLocalStore();
+                        survivalObject = SurvivalWebLoader.CreateSurvivalFromLocalStore();
                     }
 
-                    if (surivalTemp == null)
+                    if (survivalObject == null)
                     {
-                        surivalTemp = Instantiate(SurvivalPrefab) as GameObject;
+                        survivalObject = Instantiate(SurvivalPrefab) as GameObject;
                     }
-                    _currentLevel = surivalTemp.GetComponent<Level>();
+                    _currentLevel = survivalObject.GetComponent<Level>();
                     var controller = GameObject.FindObjectOfType<LevelController>();
                     if (controller != null)
                     {
@@ -295,9 +295,9 @@ namespace ColonialDefense
                 var save = PlayerProgressTracker.Instance.PlayerSave;
                 if (!save.HasCompletedFirstLevelTutorial)
                 {
-                    var fltObject = new GameObject("flt", typeof(FirstLevelTutorialController));
-                    var fltController = fltObject.GetComponent<FirstLevelTutorialController>();
-                    fltController.Setup();
+                    var tutorialObject = new GameObject("flt", typeof(FirstLevelTutorialController));
+                    var tutorialController = tutorialObject.GetComponent<FirstLevelTutorialController>();
+                    tutorialController.Setup();
                 }
 
                 // The tutorial is marked seen and saved before it is shown, so quitting midway
@@ -529,7 +529,7 @@ namespace ColonialDefense
             LiveTracker.Instance.LoseLife();
 
             var save = PlayerProgressTracker.Instance.PlayerSave;
-            var name = save.LastUsedName;
+            var lastUsedName = save.LastUsedName;
 
             _endOfLevelScreen.ShowLevelCompleatSurvivalBeforeNameEntry();
 
@@ -538,7 +538,7 @@ namespace ColonialDefense
             _endOfLevelScreen.OnNameEntered += OnHighScoreNameChanged;
             _endOfLevelScreen.OnNameDeclined += () => { _endOfLevelScreen.ShowLevelCompleteSurvival(false); };
 
-            _endOfLevelScreen.ShowEnterName(name);
+            _endOfLevelScreen.ShowEnterName(lastUsedName);
         }
 
         private void OnHighScoreNameAccepted()
