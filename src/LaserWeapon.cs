@@ -66,7 +66,7 @@ namespace ColonialDefense
             if (distFromLastScorch > this.MinScorchDistance)
             {
                 this.LastScorchPoint = finish.Point;
-                var go = (GameObject)Instantiate(this.LaserScorch, this.LastScorchPoint.ToV3(), Quaternion.identity);
+                Instantiate(this.LaserScorch, this.LastScorchPoint.ToV3(), Quaternion.identity);
             }
 
             float dist = Vector2.Distance(start.Point, finish.Point);
