@@ -12,10 +12,10 @@ namespace ColonialDefense
 		{
             base.OnHit(monster);
 
-		    var spawnedL = Instantiate(this.LightningPrefab, this.transform.position, Quaternion.identity) as GameObject;
+		    var spawnedLightning = Instantiate(this.LightningPrefab, this.transform.position, Quaternion.identity) as GameObject;
 		    // Prefab must hold a ChainLightning somewhere in its children, or the call below
 		    // fails.
-		    var chainLightning = spawnedL.GetComponentInChildren<ChainLightning>();
+		    var chainLightning = spawnedLightning.GetComponentInChildren<ChainLightning>();
             chainLightning.AttackTarget(monster);
 		}
 	}
