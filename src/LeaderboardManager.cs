@@ -122,21 +122,21 @@ namespace ColonialDefense {
             var device_id = GetDeviceID();
             var args = string.Format("?ac=syncSurvival&device_id={0}&score={1}&name={2}", device_id, score, WWW.EscapeURL(playerName));
             var url = LEEADERBOARD_API_ADDRESS + args;
-            var reqeust = new WWW(url);
-            yield return reqeust;
+            var request = new WWW(url);
+            yield return request;
 
             string readout = null;
-            if ( string.IsNullOrEmpty(reqeust.error) ) {
-                readout = reqeust.text;
+            if ( string.IsNullOrEmpty(request.error) ) {
+                readout = request.text;
             }
 
             args = string.Format("?ac=updateName&device_id={0}&name={1}", device_id, WWW.EscapeURL(playerName));
             url = LEEADERBOARD_API_ADDRESS + args;
-            reqeust = new WWW(url);
-            yield return reqeust;
+            request = new WWW(url);
+            yield return request;
 
-            if ( string.IsNullOrEmpty(reqeust.error) ) {
-                readout = reqeust.text;
+            if ( string.IsNullOrEmpty(request.error) ) {
+                readout = request.text;
             }
 
         }
