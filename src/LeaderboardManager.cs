@@ -189,9 +189,9 @@ namespace ColonialDefense {
             }
 
             var json = request.text;
-            var entry = JsonMapper.ToObject<SingleLeaderboardResult>(json);
-            if ( entry.record.Length > 0 ) {
-                var myRecord = entry.record[ 0 ];
+            var result = JsonMapper.ToObject<SingleLeaderboardResult>(json);
+            if ( result.record.Length > 0 ) {
+                var myRecord = result.record[ 0 ];
                 int.TryParse(myRecord.score, out _myBestScore);
                 if ( getMyRecordCallback != null ) {
                     getMyRecordCallback(myRecord);
