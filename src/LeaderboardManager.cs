@@ -43,7 +43,6 @@ namespace ColonialDefense {
 		}
         #region SINGLE RECORD API CALLS
         private IEnumerator FetchLeaderBoard(string url) {
-			var esc_url = WWW.EscapeURL(url);
 			var www = new WWW(url);
 			yield return www;
 
