@@ -160,8 +160,8 @@ namespace ColonialDefense
 			// The sprite is scaled so its BaseLazerLength width spans the pillars.
 			float scaleFactor = dist / BaseLazerLength;
 
-            Vector3 v3 = posB - posA; // compute vector from posA to posB
-            float angle = Mathf.Rad2Deg * Mathf.Atan2(v3.y, v3.x);
+            Vector3 aToB = posB - posA; // compute vector from posA to posB
+            float angle = Mathf.Rad2Deg * Mathf.Atan2(aToB.y, aToB.x);
             Quaternion lookRotation = Quaternion.Euler(0, 0, angle);
 						
 			this.transform.position = center;
