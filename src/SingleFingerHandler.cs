@@ -58,9 +58,9 @@ namespace ColonialDefense
                         StartTouch(touch);
                     }
 
-                    var posM = Camera.main.ScreenToWorldPoint(touch.position);
+                    var movedPos = Camera.main.ScreenToWorldPoint(touch.position);
 
-                    if (_swipe.TryAddPoint(posM))
+                    if (_swipe.TryAddPoint(movedPos))
                     {
                         if (OnSwipeMoved != null)
                         {
