@@ -124,9 +124,7 @@ namespace ColonialDefense
         /// </summary>
         private bool IsOverUI(Vector2 point)
         {
-            var cols = Physics2D.OverlapPointAll(point, LayerMasks.UI);
-
-            return cols.Length > 0;
+            return Physics2D.OverlapPointAll(point, LayerMasks.UI).Length > 0;
         }
     }
 }
