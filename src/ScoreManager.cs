@@ -56,8 +56,7 @@ namespace ColonialDefense
 			}
 			private set
 			{
-				int newGemCount;
-		    	newGemCount = value;
+				int newGemCount = value;
 			    if (_gems != newGemCount)
 				{
 		            // The cap only applies when GemCapEnabled is set; negative totals always clamp
