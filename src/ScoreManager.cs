@@ -211,8 +211,8 @@ namespace ColonialDefense
 		{
 			// Cleared first so only one special weapon drops per halfway event.
 			_canDropSpecialWeapon = false;
-			var gemItem = Instantiate(SpecialWeaponDropPrefab, position, Quaternion.identity) as GameObject;
-			var weaponPickup = gemItem.GetComponent<WeaponPickup>();
+			var weaponDrop = Instantiate(SpecialWeaponDropPrefab, position, Quaternion.identity) as GameObject;
+			var weaponPickup = weaponDrop.GetComponent<WeaponPickup>();
 		}
 		
 		/// <summary>
