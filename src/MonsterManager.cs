@@ -107,7 +107,7 @@ namespace ColonialDefense
         public Monster GetInfectionTarget(Vector3 closestTo)
         {
             Monster closest = null;
-            float closestDist = float.MaxValue;
+            float bestScore = float.MaxValue;
             foreach (var monster in this.LivingMonsters)
             {
                 // IsInfected is read before the null check, so a destroyed monster still in the
@@ -130,9 +130,9 @@ namespace ColonialDefense
                 // is stored as the best value.
                 float dotScale = 3f - ((-dot) + 1);
                 float score = ((dist) + dist * dotScale) * .5f;
-                if (score < closestDist)
+                if (score < bestScore)
                 {
-                    closestDist = score;
+                    bestScore = score;
                     closest = monster;
                 }
             }
