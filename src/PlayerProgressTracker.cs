@@ -45,9 +45,7 @@ namespace ColonialDefense
                     return TimeSpan.Zero;
                 }
 
-                var time = DateTime.Now;
-
-                return TimeOfNextLife - time;
+                return TimeOfNextLife - DateTime.Now;
             }
         }
 
@@ -55,9 +53,7 @@ namespace ColonialDefense
         {
             get
             {
-                var timeUntillNextLife = TimeUntillNextLife;
-
-                var timeLeft = timeUntillNextLife.TotalMinutes;
+                var timeLeft = TimeUntillNextLife.TotalMinutes;
 
                 return ((MinutesPerLife - (float)timeLeft) / MinutesPerLife);
             }
