@@ -72,11 +72,11 @@ namespace ColonialDefense
                 _currentPlaceholder = _currentPlaceholderObj.GetComponentInChildren<TurretPlaceholder>();
             }
 
-            Vector3 end3 = VectorExtentions.ToV3(end.Point);
+            Vector3 endPoint = VectorExtentions.ToV3(end.Point);
 
             // Aim angle in degrees from the placeholder to the finger, used as the rotation about
             // Z.
-            Vector3 dir = end3 - _currentPlaceholderObj.transform.position;
+            Vector3 dir = endPoint - _currentPlaceholderObj.transform.position;
             float angle = Mathf.Rad2Deg*Mathf.Atan2(dir.y, dir.x);
             _currentPlaceholderObj.transform.rotation = Quaternion.Euler(new Vector3(0, 0, angle));
         }
