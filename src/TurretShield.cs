@@ -127,12 +127,12 @@ namespace ColonialDefense
         private Monster FindClosestTarget()
         {
             Monster closestMonster = null;
-            var coliders = Physics2D.OverlapCircleAll(this.transform.position, this.MaxRange, LayerMasks.Monster);
+            var colliders = Physics2D.OverlapCircleAll(this.transform.position, this.MaxRange, LayerMasks.Monster);
 
             float closestDot = -1.0f;
             Vector3 forward = this.transform.right;
 
-            foreach (Collider2D col in coliders)
+            foreach (Collider2D col in colliders)
             {
                 Monster monster = col.gameObject.GetComponent<Monster>();
                 if (monster == null || !monster.IsEnemy)
