@@ -57,9 +57,9 @@ namespace ColonialDefense
 				// A tap hurts through OnTap, which a wisp ignores; a tap that kills counts for tap-kill
 				// scoring.
 				monster.OnTap();
-				bool isPickup = monster.Health <= 0;
+				bool isKilled = monster.Health <= 0;
 
-				if (isPickup)
+				if (isKilled)
 				{
 					ScoreManager.Instance.OnTapKill(monster.transform.position);
 				}
