@@ -20,12 +20,12 @@ namespace ColonialDefense
             var offset = Vector3.zero;
             // Offsets are authored for a 1280x800 reference screen. At 1920x1200, wscale and
             // hscale are both 1.5.
-            float realwidth = 1280.0f;
-            float realheight = 800.0f;
-            float leewayWidth = Screen.width;
-            float leewayHeight = Screen.height;
-            float wscale = (leewayWidth / realwidth);
-            float hscale = (leewayHeight / realheight);
+            float referenceWidth = 1280.0f;
+            float referenceHeight = 800.0f;
+            float screenWidth = Screen.width;
+            float screenHeight = Screen.height;
+            float wscale = (screenWidth / referenceWidth);
+            float hscale = (screenHeight / referenceHeight);
             // The card goes on the opposite side of the gem. A gem below the origin gets the card
             // above it, and the arrow points down toward the gem.
             if (gemPosition.y < 0.0f)
