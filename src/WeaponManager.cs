@@ -361,9 +361,9 @@ namespace ColonialDefense
             var player = PlayerProgressTracker.Instance.PlayerSave;
             // The tutorial shows only the first time each combo type is activated; the seen flag
             // is saved at once.
-            var weaponTemToShowTutorialFor = !player.ComboWeaponTutorialsSeen.Contains(comboWeapon.GetType());
+            var shouldShowTutorial = !player.ComboWeaponTutorialsSeen.Contains(comboWeapon.GetType());
 
-            if (weaponTemToShowTutorialFor)
+            if (shouldShowTutorial)
             {
                 player.ComboWeaponTutorialsSeen.Add(comboWeapon.GetType());
                 PlayerProgressTracker.Instance.SaveAllData();
