@@ -78,8 +78,7 @@ namespace ColonialDefense
 
             // The dragged object must be a direct child of its WeaponSlot; otherwise this returns
             // null and no combo is attempted.
-            var dropTarget = originalObj.transform.parent.GetComponent<WeaponSlot>();
-            return dropTarget;
+            return originalObj.transform.parent.GetComponent<WeaponSlot>();
         }
     }
 }
