@@ -27,12 +27,12 @@ namespace ColonialDefense
                 ContainerImage.color = normalColor;
             }
             Sprite dropped = GetDropSprite(eventData);
-            var weaponSlot = GetWeaponSlot(eventData);
-            if (weaponSlot != null)
+            var draggedSlot = GetWeaponSlot(eventData);
+            if (draggedSlot != null)
             {
                 // This slot is the drop target, and the dragged object's slot is passed as the
                 // other weapon.
-                WeaponSlot.AttemptComboWith(weaponSlot);
+                WeaponSlot.AttemptComboWith(draggedSlot);
             }
         }
 
